@@ -1,0 +1,220 @@
+using Google.Protobuf.Reflection;
+
+namespace Telbezo.Deploy.Messages;
+
+[System.Diagnostics.DebuggerDisplay("{ToString(),nq}")]
+public sealed class SetCertificatesInfoCommand : Google.Protobuf.IMessage<SetCertificatesInfoCommand>
+    , Google.Protobuf.IMessage
+    , System.IEquatable<SetCertificatesInfoCommand>
+    , Google.Protobuf.IDeepCloneable<SetCertificatesInfoCommand>
+    , Google.Protobuf.IBufferMessage
+{
+    private static readonly Google.Protobuf.MessageParser<SetCertificatesInfoCommand> _parser
+        = new Google.Protobuf.MessageParser<SetCertificatesInfoCommand>(() => new SetCertificatesInfoCommand());
+    private Google.Protobuf.UnknownFieldSet _unknownFields;
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public static Google.Protobuf.MessageParser<SetCertificatesInfoCommand> Parser { get { return _parser; } }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public static Google.Protobuf.Reflection.MessageDescriptor Descriptor
+    {
+        get { return global::Telbezo.Deploy.Messages.DeployReflection.Descriptor.MessageTypes[3]; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    Google.Protobuf.Reflection.MessageDescriptor Google.Protobuf.IMessage.Descriptor
+    {
+        get { return Descriptor; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public SetCertificatesInfoCommand()
+    {
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public SetCertificatesInfoCommand(SetCertificatesInfoCommand other) : this()
+    {
+        clientName_ = other.clientName_;
+        entries_ = other.entries_.Clone();
+        _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public SetCertificatesInfoCommand Clone()
+    {
+        return new SetCertificatesInfoCommand(this);
+    }
+
+    /// <summary>Field number for the "ClientName" field.</summary>
+    public const int ClientNameFieldNumber = 1;
+    private string clientName_ = "";
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public string ClientName
+    {
+        get { return clientName_; }
+        set
+        {
+            clientName_ = Google.Protobuf.ProtoPreconditions.CheckNotNull(value, "value");
+        }
+    }
+
+    /// <summary>Field number for the "Entries" field.</summary>
+    public const int EntriesFieldNumber = 2;
+    private static readonly Google.Protobuf.FieldCodec<CertInfo> _repeated_entries_codec
+        = Google.Protobuf.FieldCodec.ForMessage(18, CertInfo.Parser);
+    private readonly Google.Protobuf.Collections.RepeatedField<CertInfo> entries_ = new Google.Protobuf.Collections.RepeatedField<CertInfo>();
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public Google.Protobuf.Collections.RepeatedField<CertInfo> Entries
+    {
+        get { return entries_; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override bool Equals(object other)
+    {
+        return Equals(other as SetCertificatesInfoCommand);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public bool Equals(SetCertificatesInfoCommand other)
+    {
+        if (ReferenceEquals(other, null))
+        {
+            return false;
+        }
+        if (ReferenceEquals(other, this))
+        {
+            return true;
+        }
+        if (ClientName != other.ClientName) return false;
+        if (!entries_.Equals(other.entries_)) return false;
+        return Equals(_unknownFields, other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override int GetHashCode()
+    {
+        int hash = 1;
+        if (ClientName.Length != 0) hash ^= ClientName.GetHashCode();
+        hash ^= entries_.GetHashCode();
+        if (_unknownFields != null)
+        {
+            hash ^= _unknownFields.GetHashCode();
+        }
+        return hash;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override string ToString()
+    {
+        return Google.Protobuf.JsonFormatter.ToDiagnosticString(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void WriteTo(Google.Protobuf.CodedOutputStream output)
+    {
+        output.WriteRawMessage(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    void Google.Protobuf.IBufferMessage.InternalWriteTo(ref Google.Protobuf.WriteContext output)
+    {
+        if (ClientName.Length != 0)
+        {
+            output.WriteRawTag(10);
+            output.WriteString(ClientName);
+        }
+        entries_.WriteTo(ref output, _repeated_entries_codec);
+        if (_unknownFields != null)
+        {
+            _unknownFields.WriteTo(ref output);
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public int CalculateSize()
+    {
+        int size = 0;
+        if (ClientName.Length != 0)
+        {
+            size += 1 + Google.Protobuf.CodedOutputStream.ComputeStringSize(ClientName);
+        }
+        size += entries_.CalculateSize(_repeated_entries_codec);
+        if (_unknownFields != null)
+        {
+            size += _unknownFields.CalculateSize();
+        }
+        return size;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void MergeFrom(SetCertificatesInfoCommand other)
+    {
+        if (other == null)
+        {
+            return;
+        }
+        if (other.ClientName.Length != 0)
+        {
+            ClientName = other.ClientName;
+        }
+        entries_.Add(other.entries_);
+        _unknownFields = Google.Protobuf.UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void MergeFrom(Google.Protobuf.CodedInputStream input)
+    {
+        input.ReadRawMessage(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    void Google.Protobuf.IBufferMessage.InternalMergeFrom(ref Google.Protobuf.ParseContext input)
+    {
+        uint tag;
+        while ((tag = input.ReadTag()) != 0)
+        {
+            if ((tag & 7) == 4)
+            {
+                // Abort on any end group tag.
+                return;
+            }
+            switch (tag)
+            {
+                default:
+                    _unknownFields = Google.Protobuf.UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
+                    break;
+                case 10:
+                    {
+                        ClientName = input.ReadString();
+                        break;
+                    }
+                case 18:
+                    {
+                        entries_.AddEntriesFrom(ref input, _repeated_entries_codec);
+                        break;
+                    }
+            }
+        }
+    }
+}
