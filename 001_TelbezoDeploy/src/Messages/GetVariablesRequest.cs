@@ -1,0 +1,249 @@
+namespace Telbezo.Deploy.Messages;
+
+[System.Diagnostics.DebuggerDisplay("{ToString(),nq}")]
+public sealed class GetVariablesRequest : Google.Protobuf.IMessage<GetVariablesRequest>
+    , Google.Protobuf.IBufferMessage
+{
+    private static readonly Google.Protobuf.MessageParser<GetVariablesRequest> _parser = new Google.Protobuf.MessageParser<GetVariablesRequest>(() => new GetVariablesRequest());
+    private Google.Protobuf.UnknownFieldSet _unknownFields;
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public static Google.Protobuf.MessageParser<GetVariablesRequest> Parser { get { return _parser; } }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public static Google.Protobuf.Reflection.MessageDescriptor Descriptor
+    {
+        get { return global::Telbezo.Deploy.Messages.DeployReflection.Descriptor.MessageTypes[15]; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    Google.Protobuf.Reflection.MessageDescriptor Google.Protobuf.IMessage.Descriptor
+    {
+        get { return Descriptor; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public GetVariablesRequest()
+    {
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public GetVariablesRequest(GetVariablesRequest other) : this()
+    {
+        clientName_ = other.clientName_;
+        artifactName_ = other.artifactName_;
+        variables_ = other.variables_.Clone();
+        _unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public GetVariablesRequest Clone()
+    {
+        return new GetVariablesRequest(this);
+    }
+
+    /// <summary>Field number for the "client_name" field.</summary>
+    public const int ClientNameFieldNumber = 1;
+    private string clientName_ = "";
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public string ClientName
+    {
+        get { return clientName_; }
+        set
+        {
+            clientName_ = Google.Protobuf.ProtoPreconditions.CheckNotNull(value, "value");
+        }
+    }
+
+    /// <summary>Field number for the "artifact_name" field.</summary>
+    public const int ArtifactNameFieldNumber = 2;
+    private string artifactName_ = "";
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public string ArtifactName
+    {
+        get { return artifactName_; }
+        set
+        {
+            artifactName_ = Google.Protobuf.ProtoPreconditions.CheckNotNull(value, "value");
+        }
+    }
+
+    /// <summary>Field number for the "variables" field.</summary>
+    public const int VariablesFieldNumber = 3;
+    private static readonly Google.Protobuf.FieldCodec<string> _repeated_variables_codec
+            = Google.Protobuf.FieldCodec.ForString(26);
+    private readonly Google.Protobuf.Collections.RepeatedField<string> variables_ = new Google.Protobuf.Collections.RepeatedField<string>();
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public Google.Protobuf.Collections.RepeatedField<string> Variables
+    {
+        get { return variables_; }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override bool Equals(object other)
+    {
+        return Equals(other as GetVariablesRequest);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public bool Equals(GetVariablesRequest other)
+    {
+        if (ReferenceEquals(other, null))
+        {
+            return false;
+        }
+        if (ReferenceEquals(other, this))
+        {
+            return true;
+        }
+        if (ClientName != other.ClientName) return false;
+        if (ArtifactName != other.ArtifactName) return false;
+        if(!variables_.Equals(other.variables_)) return false;
+        return Equals(_unknownFields, other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override int GetHashCode()
+    {
+        int hash = 1;
+        if (ClientName.Length != 0) hash ^= ClientName.GetHashCode();
+        if (ArtifactName.Length != 0) hash ^= ArtifactName.GetHashCode();
+        hash ^= variables_.GetHashCode();
+        if (_unknownFields != null)
+        {
+            hash ^= _unknownFields.GetHashCode();
+        }
+        return hash;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public override string ToString()
+    {
+        return Google.Protobuf.JsonFormatter.ToDiagnosticString(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void WriteTo(Google.Protobuf.CodedOutputStream output)
+    {
+        output.WriteRawMessage(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    void Google.Protobuf.IBufferMessage.InternalWriteTo(ref Google.Protobuf.WriteContext output)
+    {
+        if (ClientName.Length != 0)
+        {
+            output.WriteRawTag(10);
+            output.WriteString(ClientName);
+        }
+        if (ArtifactName.Length != 0)
+        {
+            output.WriteRawTag(18);
+            output.WriteString(ArtifactName);
+        }
+        variables_.WriteTo(ref output, _repeated_variables_codec);
+        if (_unknownFields != null)
+        {
+            _unknownFields.WriteTo(ref output);
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public int CalculateSize()
+    {
+        int size = 0;
+        if (ClientName.Length != 0)
+        {
+            size += 1 + Google.Protobuf.CodedOutputStream.ComputeStringSize(ClientName);
+        }
+        if (ArtifactName.Length != 0)
+        {
+            size += 1 + Google.Protobuf.CodedOutputStream.ComputeStringSize(ArtifactName);
+        }
+        size += variables_.CalculateSize(_repeated_variables_codec);
+        if (_unknownFields != null)
+        {
+            size += _unknownFields.CalculateSize();
+        }
+        return size;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void MergeFrom(GetVariablesRequest other)
+    {
+        if (other == null)
+        {
+            return;
+        }
+        if (other.ClientName.Length != 0)
+        {
+            ClientName = other.ClientName;
+        }
+        if (other.ArtifactName.Length != 0)
+        {
+            ArtifactName = other.ArtifactName;
+        }
+        variables_.Add(other.variables_);
+        _unknownFields = Google.Protobuf.UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public void MergeFrom(Google.Protobuf.CodedInputStream input)
+    {
+        input.ReadRawMessage(this);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    void Google.Protobuf.IBufferMessage.InternalMergeFrom(ref Google.Protobuf.ParseContext input)
+    {
+        uint tag;
+        while ((tag = input.ReadTag()) != 0)
+        {
+        if ((tag & 7) == 4)
+        {
+            // Abort on any end group tag.
+            return;
+        }
+        switch(tag)
+        {
+                default:
+                    _unknownFields = Google.Protobuf.UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
+                    break;
+                case 10:
+                {
+                    ClientName = input.ReadString();
+                    break;
+                }
+                case 18:
+                {
+                    ArtifactName = input.ReadString();
+                    break;
+                }
+                case 26:
+                {
+                    variables_.AddEntriesFrom(ref input, _repeated_variables_codec);
+                    break;
+                }
+            }
+        }
+    }
+
+}
