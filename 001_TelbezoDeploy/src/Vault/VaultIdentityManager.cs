@@ -78,14 +78,14 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
     public async Task<OneOf<string, ErrorResponse>> GetNewToken(string clientName)
     {
         var clientId = await configurationManager.GetClientIdVault(clientName);
-        if (clientId.IsError)
+        if (clientId.IsError())
         {
             return clientId.AsT1;
         }
 
         var roleName = clientName + "-role";
         var roleId = await GetRoleId(roleName);
-        if (roleId.IsError)
+        if (roleId.IsError())
         {
             return roleId.AsT1;
         }
@@ -101,13 +101,13 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         // Every existing secret id for the role is destroyed before a new one is created. After
         // this call only the newly returned secret can log in.
         var secret = await GetSecredId(roleName);
-        if (secret.IsError)
+        if (secret.IsError())
         {
             return secret.AsT1;
         }
 
         var mountAccessor = await GetAppRoleMountAccessor();
-        if (mountAccessor.IsError)
+        if (mountAccessor.IsError())
         {
             return mountAccessor.AsT1;
         }
@@ -158,7 +158,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
 
         var roleName = clientName + "-role";
         var roleIdResponse = await GetRoleId(roleName, true);
-        if (!roleIdResponse.IsSuccess)
+        if (!roleIdResponse.IsSuccess())
         {
             return roleIdResponse.AsT1;
         }
@@ -166,10 +166,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         // A failed lookup, including the 204 "empty" case, leads to creating the alias and then
         // looking it up once more.
         var existingEntityId = await GetEntityIdByRoleId(roleIdResponse.AsT0);
-        if (!existingEntityId.IsSuccess)
+        if (!existingEntityId.IsSuccess())
         {
             var mountAccessor = await GetAppRoleMountAccessor();
-            if (mountAccessor.IsError)
+            if (mountAccessor.IsError())
             {
                 return mountAccessor.AsT1;
             }
@@ -188,7 +188,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             }
 
             existingEntityId = await GetEntityIdByRoleId(roleIdResponse.AsT0);
-            if (!existingEntityId.IsSuccess)
+            if (!existingEntityId.IsSuccess())
             {
                 return existingEntityId.AsT1;
             }
@@ -281,7 +281,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
                 foreach (var accessor in accessors)
                 {
                     var result = await RemoveSecret(roleName, accessor);
-                    if (result.IsError)
+                    if (result.IsError())
                     {
                         return result.AsT1;
                     }
@@ -328,26 +328,26 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         // SAN types missing from the certificate are added as empty lists. Without this, a
         // certificate with no DNS, IP or URI entries would skip the comparison, even when the
         // client's settings list values for that type.
-        if (!sanList.ContainsKey(AlternativeNameTypes.DnsName))
+        if (!sanList.ContainsKey(AlternativeNameTypes.DNSName))
         {
-            sanList.Add(AlternativeNameTypes.DnsName, Array.Empty<string>());
+            sanList.Add(AlternativeNameTypes.DNSName, Array.Empty<string>());
         }
 
-        if (!sanList.ContainsKey(AlternativeNameTypes.IpAddress))
+        if (!sanList.ContainsKey(AlternativeNameTypes.IPAddress))
         {
-            sanList.Add(AlternativeNameTypes.IpAddress, Array.Empty<string>());
+            sanList.Add(AlternativeNameTypes.IPAddress, Array.Empty<string>());
         }
 
-        if (!sanList.ContainsKey(AlternativeNameTypes.Uri))
+        if (!sanList.ContainsKey(AlternativeNameTypes.URL))
         {
-            sanList.Add(AlternativeNameTypes.Uri, Array.Empty<string>());
+            sanList.Add(AlternativeNameTypes.URL, Array.Empty<string>());
         }
 
         foreach (var san in sanList)
         {
             switch (san.Key)
             {
-                case AlternativeNameTypes.DnsName:
+                case AlternativeNameTypes.DNSName:
                     // The client name is dropped from both sides, because it may appear as a DNS
                     // SAN next to the common name. Both lists are sorted and compared
                     // case-insensitively, so "b,A,client" in settings matches a certificate with
@@ -363,7 +363,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
 
                     break;
 
-                case AlternativeNameTypes.IpAddress:
+                case AlternativeNameTypes.IPAddress:
                     // The configured IPs are split and sorted, then compared ordinally, element by
                     // element, with the certificate's list as it is returned.
                     if (!client.AsT0.IpSans.Split(",", StringSplitOptions.RemoveEmptyEntries).OrderBy(x => x).SequenceEqual(san.Value))
@@ -374,7 +374,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
 
                     break;
 
-                case AlternativeNameTypes.Uri:
+                case AlternativeNameTypes.URL:
                     // URIs follow the same ordered, exact comparison as the IP addresses above.
                     if (!client.AsT0.UriSans.Split(",", StringSplitOptions.RemoveEmptyEntries).OrderBy(x => x).SequenceEqual(san.Value))
                     {
@@ -412,7 +412,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
     private async Task<OneOf<string, ErrorResponse>> GetEntityIdByRoleId(string roleId)
     { 
         var mountAccessor = await GetAppRoleMountAccessor();
-        if (mountAccessor.IsError)
+        if (mountAccessor.IsError())
         {
             return mountAccessor.AsT1;
         }
@@ -485,7 +485,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         }
 
         var client = await _deployConfigurationManager.GetClient(clientName);
-        if (client.IsError)
+        if (client.IsError())
         {
             return client.AsT1;
         }
@@ -513,7 +513,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
     public async Task<OneOf<X509Certificate2, ErrorResponse>> SignCertificateRequest(string clientName, byte[] csr)
     {
         var client = await _deployConfigurationManager.GetClient(clientName);
-        if (client.IsError)
+        if (client.IsError())
         {
             return client.AsT1;
         }
@@ -562,7 +562,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
     public async Task<OneOf<X509Certificate2, ErrorResponse>> CreateCertificate(string clientName)
     {
         var client = await _deployConfigurationManager.GetClient(clientName);
-        if (client.IsError)
+        if (client.IsError())
         {
             return client.AsT1;
         }
@@ -596,7 +596,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         // Confirms that the newly issued serial can be read back from the PKI store before the
         // certificate is returned.
         var response1 = await SetClientCertificate(client.AsT0.Name, certContent?.serial_number ?? string.Empty);
-        if (!response1.IsSuccess)
+        if (!response1.IsSuccess())
         {
             return response1.AsT1;
         }

@@ -1,0 +1,9 @@
+namespace Telbezo.Deploy;
+
+public enum AlternativeNameTypes
+{
+    Unspecified,
+    DNSName,
+    IPAddress,
+    URL
+}
