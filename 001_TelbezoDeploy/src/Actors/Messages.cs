@@ -1,5 +1,4 @@
 using Proto;
-using Telbezo.Deploy.Configs;
 using Telbezo.Deploy.Messages;
 
 namespace Telbezo.Deploy.Actors;
