@@ -209,7 +209,7 @@ public class GitRepositoryConfigurationManager
 
         var clientsConfigurations = await _yamlProvider.GetClientsYaml();
 
-        _clients = clientsConfigurations.SelectMany(x => reader.ReadYml(x.yaml)).ToArray();
+        _clients = clientsConfigurations.SelectMany(x => reader.ReadYml(x.Yaml)).ToArray();
     }
 
     protected virtual async Task ReadProducts()

@@ -8,9 +8,9 @@ public interface IConfigurationYamlProvider
     /// <summary>
     /// Each element pairs two strings for one YAML document of product configuration.
     /// </summary>
-    Task<(string, string)[]> GetProductsYaml();
-    Task<(string, string)[]> GetClientsYaml();
-    Task<(string, string)[]> GetVariablesYaml();
+    Task<(string Name, string Yaml)[]> GetProductsYaml();
+    Task<(string Name, string Yaml)[]> GetClientsYaml();
+    Task<(string Name, string Yaml)[]> GetVariablesYaml();
 
     /// <summary>
     /// Raised when the configuration changes; Rebuild regenerates it on request.

@@ -1,5 +1,4 @@
 using Octostache;
-using Telbezo.Deploy.Tdd;
 
 namespace Telbezo.Deploy.Traefik;
 

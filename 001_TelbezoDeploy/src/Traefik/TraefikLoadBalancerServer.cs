@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Telbezo.Deploy.Tdd;
 
 namespace Telbezo.Deploy.Traefik;
 
