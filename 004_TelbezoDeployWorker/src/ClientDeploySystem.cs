@@ -227,7 +227,7 @@ public class ClientDeploySystem
                         // above AppContext.BaseDirectory.
                         string GetProductPath(char? detail)
                         {
-                            var name = RegexHelpers.GetName(nameParts.Item1, nameParts.Item1, nameParts.Item3, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.Item6, "");
+                            var name = RegexHelpers.GetName(nameParts.Item1, nameParts.Item2, nameParts.Item3, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.Item6, "");
                             return Path.Combine(new DirectoryInfo(AppContext.BaseDirectory).Parent!.FullName, name);
                         }
 
@@ -480,7 +480,8 @@ public class ClientDeploySystem
                 _ = Reset();
                 return SupervisorDirective.Stop;
             },
-            maxNrOfRetries: 0
+            maxNrOfRetries: 0,
+            withinTimeSpan: null
         );
 
         // ClientName is read per message, so log lines carry the name current at that time.

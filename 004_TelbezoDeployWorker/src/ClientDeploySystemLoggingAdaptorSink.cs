@@ -129,7 +129,7 @@ public class ClientDeploySystemLoggingAdaptorSink : ILogEventSink
             ClientName = name ?? string.Empty,
             Date = logEvent.Timestamp.ToTimestamp(),
             Message = logEvent.RenderMessage(),
-            Severity = logEvent.Level
+            Severity = (LogSeverity)logEvent.Level
         };
 
         _queue.Enqueue(logEntry);

@@ -4,9 +4,11 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Hosting;
 using Sentry.AspNetCore;
 using Sentry.AspNetCore.Grpc;
+using Sentry.Extensions.Logging;
 using Serilog;
 using Serilog.Events;
 using Microsoft.Extensions.Logging;
+using Telbezo.Deploy.Worker.Helper;
 
 namespace Telbezo.Deploy.Worker;
 
@@ -123,12 +125,12 @@ public class Program {
 		var finder = host.Services.GetService<AuthFinder>();
 		var cds = host.Services.GetService<ClientDeploySystem>();
 		foreach (var auth in finder.GetAuths(cds.ClientName)) {
-			var loginOneOf = await cds!.Login(auth);
+			var loginOneOf = await cds!.Login(auth, CancellationToken.None);
 			if (auth.IsT1)
 				auth.AsT1.Dispose();
 			if(loginOneOf.IsT0 && loginOneOf.AsT0) {
-				await cds.Initialize();
-				var downloadOneOf = await cds.Download(productName, execute, asSudo);
+				await cds.Initialize(CancellationToken.None);
+				var downloadOneOf = await cds.Download(productName, execute, asSudo, CancellationToken.None);
 			}
 		}
 	}

@@ -88,7 +88,7 @@ public class Startup
 			Log.Error("no cds");
 			return Results.Ok();
 		}
-		var gr = new Messages.GetVelopackFileRequest()
+		var gr = new Deploy.Messages.GetVelopackFileRequest()
 		{
 			FileName = "releases.win-x64.json",
 			ClientName = cds.ClientName,
@@ -114,15 +114,15 @@ public class Startup
 		return Results.Content(chooseVersion, "text/plain", null, null);
 	}
 
-    private static Messages.VpkProduct GetVpkProduct(int vpkProduct)
+    private static Deploy.Messages.VpkProduct GetVpkProduct(int vpkProduct)
     {
 		switch (vpkProduct) {
 			case 2:
-				return Messages.VpkProduct.IdMng;
+				return Deploy.Messages.VpkProduct.IdMng;
 			case 3:
-				return Messages.VpkProduct.V;
+				return Deploy.Messages.VpkProduct.V;
 			default:
-				return Messages.VpkProduct.Care;
+				return Deploy.Messages.VpkProduct.Care;
 		}
     }
 
@@ -142,7 +142,7 @@ public class Startup
         if (cds == null) {
 			return Results.BadRequest("no cds");
 		}
-		var gr = new Messages.GetVelopackFileRequest()
+		var gr = new Deploy.Messages.GetVelopackFileRequest()
 		{
 			FileName = asset,
 			ClientName = cds.ClientName,
@@ -191,7 +191,7 @@ public class Startup
 			}
 			if (dir != null) {
 				var (artifactName, _, version, clientName, _, _) = RegexHelpers.ParseDirectory(dir);
-				var message = new Messages.AddFeatureCountMessage() {
+				var message = new Deploy.Messages.AddFeatureCountMessage() {
 					ClientName = clientName,
 					FeatureName = name,
 					ArtifactName = artifactName,

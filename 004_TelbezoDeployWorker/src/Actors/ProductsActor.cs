@@ -9,7 +9,8 @@ using Telbezo.Deploy.Messages;
 using Telbezo.Deploy.Worker.Messages;
 using static Telbezo.Deploy.Helper.RegexHelpers;
 using CancellationToken = System.Threading.CancellationToken;
-using Constants = Telbezo.Deploy.Worker.Helper.Constants;
+using Telbezo.Deploy.Worker.Helper;
+using Constants = Telbezo.Deploy.Worker.Constants;
 
 namespace Telbezo.Deploy.Worker.Actors;
 

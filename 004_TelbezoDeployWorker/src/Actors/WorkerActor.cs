@@ -6,7 +6,8 @@ using Google.Protobuf.WellKnownTypes;
 using OneOf;
 using Proto;
 using Telbezo.Deploy.Helper;
-using Telbezo.Deploy.Helper.Constants;
+using Proto.Timers;
+using Telbezo.Deploy.Worker.Helper;
 using Telbezo.Deploy.Messages;
 using Telbezo.Deploy.Worker.Messages;
 
@@ -583,13 +584,13 @@ namespace Telbezo.Deploy.Worker.Actors
                     var task = exec.RunProcess(cfg);
                     context.ReenterAfter(task, () =>
                     {
-                        if (!string.IsNullOrEmpty(task.Result.stdout))
+                        if (!string.IsNullOrEmpty(task.Result.info))
                         {
-                            _logger.LogInformation(task.Result.stdout);
+                            _logger.LogInformation(task.Result.info);
                         }
-                        if (!string.IsNullOrEmpty(task.Result.stderr))
+                        if (!string.IsNullOrEmpty(task.Result.error))
                         {
-                            _logger.LogError(task.Result.stderr);
+                            _logger.LogError(task.Result.error);
                         }
                     });
                     break;
@@ -635,13 +636,13 @@ namespace Telbezo.Deploy.Worker.Actors
                         // faulted process task rethrows on Result here.
                         if (task2 != null)
                         {
-                            if (!string.IsNullOrEmpty(task2.Result.stdout))
+                            if (!string.IsNullOrEmpty(task2.Result.info))
                             {
-                                _logger.LogInformation("{msg}", task2.Result.stdout);
+                                _logger.LogInformation("{msg}", task2.Result.info);
                             }
-                            if (!string.IsNullOrEmpty(task2.Result.stderr))
+                            if (!string.IsNullOrEmpty(task2.Result.error))
                             {
-                                _logger.LogError("{error}", task2.Result.stderr);
+                                _logger.LogError("{error}", task2.Result.error);
                             }
                         }
                     });
@@ -680,13 +681,13 @@ namespace Telbezo.Deploy.Worker.Actors
                         {
                             if (task3 != null)
                             {
-                                if (!string.IsNullOrEmpty(task3.Result.stdout))
+                                if (!string.IsNullOrEmpty(task3.Result.info))
                                 {
-                                    _logger.LogInformation("{msg}", task3.Result.stdout);
+                                    _logger.LogInformation("{msg}", task3.Result.info);
                                 }
-                                if (!string.IsNullOrEmpty(task3.Result.stderr))
+                                if (!string.IsNullOrEmpty(task3.Result.error))
                                 {
-                                    _logger.LogError("{error}", task3.Result.stderr);
+                                    _logger.LogError("{error}", task3.Result.error);
                                 }
                             }
                         });
