@@ -52,16 +52,16 @@ git -C "$RUN/deploy-config" add -A
 git -C "$RUN/deploy-config" -c user.name=deploy -c user.email=deploy@localhost commit -qm "sample configuration"
 git -C "$RUN/deploy-config" push -q origin main
 
-# The NuGet folder feed with the sample product (version from SAMPLE_VERSION, default 1.0.0)
+# The NuGet folder feed with the sample products (sample-x64 in SAMPLE_VERSION, default 1.0.0)
 python3 - "$ROOT" "$RUN/feed" "${SAMPLE_VERSION:-1.0.0}" <<'PY'
 import os, sys, zipfile
-root, feed, version = sys.argv[1:4]
-pid = "sample-x64"
-nuspec = f'<?xml version="1.0"?><package><metadata><id>{pid}</id><version>{version}</version><authors>sample</authors><description>Sample product</description></metadata></package>'
-with zipfile.ZipFile(os.path.join(feed, f"{pid}.{version}.nupkg"), "w") as z:
+root, feed, sample_version = sys.argv[1:4]
+for pid, version in (("sample-x64", sample_version), ("webapp-x64", "1.0.0")):
+  nuspec = f'<?xml version="1.0"?><package><metadata><id>{pid}</id><version>{version}</version><authors>sample</authors><description>Sample product</description></metadata></package>'
+  with zipfile.ZipFile(os.path.join(feed, f"{pid}.{version}.nupkg"), "w") as z:
     z.writestr(f"{pid}.nuspec", nuspec)
     for name in os.listdir(os.path.join(root, "stubs/sample-product")):
-        z.write(os.path.join(root, "stubs/sample-product", name), name)
+      z.write(os.path.join(root, "stubs/sample-product", name), name)
     info = zipfile.ZipInfo("Deploy/Deploy"); info.external_attr = 0o755 << 16
     z.writestr(info, open(os.path.join(root, "stubs/Deploy/Deploy")).read())
 PY

@@ -1,15 +1,19 @@
 #!/usr/bin/env bash
 # Starts a worker for the sample client "client1" against the server of scripts/start-server.sh.
-# The worker runs from /tmp/telbezo/worker/app, so its products land beside it in /tmp/telbezo/worker;
-# it trusts the local CA through SSL_CERT_FILE and logs in with the token start-server.sh wrote.
+# The worker is installed like a product (an artifact-named folder registered with its Deploy tool)
+# in /tmp/telbezo/worker, where its products land beside it; the Deploy stand-in keeps its state in
+# /tmp/telbezo/worker/.deploy-standin. It trusts the local CA through SSL_CERT_FILE and logs in with
+# the token start-server.sh wrote.
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=/tmp/telbezo
 source "$RUN/worker.env"
 dotnet build "$ROOT/004_TelbezoDeployWorker/TelbezoDeploy.Worker.csproj" --nologo -v q
-mkdir -p "$RUN/worker/app"
-cp -r "$ROOT/004_TelbezoDeployWorker/bin/Debug/net10.0/." "$RUN/worker/app/"
-cd "$RUN/worker/app"
+APP="$RUN/worker/telbezo-deploy-worker-x64-1.0.0"
+mkdir -p "$RUN/worker/.deploy-standin" "$APP"
+cp -r "$ROOT/004_TelbezoDeployWorker/bin/Debug/net10.0/." "$APP/"
+cd "$APP"
+./Deploy/Deploy --target install > /dev/null
 export SSL_CERT_FILE="$RUN/tls/ca.pem"
-exec dotnet Telbezo.Deploy.Worker.dll --Worker:Path="$RUN/worker" --Worker:ServerAddress=https://localhost:5001 \
+exec ./Telbezo.Deploy.Worker --Worker:Path="$RUN/worker" --Worker:ServerAddress=https://localhost:5001 \
   --Worker:Token="$WORKER_TOKEN" --Worker:Url=http://127.0.0.1:5090 "$@"
