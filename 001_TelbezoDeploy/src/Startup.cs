@@ -98,6 +98,10 @@ public class Startup
 
     public void Configure(IApplicationBuilder app)
     {
+        // The server runs from its build output, so the static web assets (FluentUI's _content,
+        // blazor.web.js) are mapped in every environment, not only in Development.
+        Microsoft.AspNetCore.Hosting.StaticWebAssets.StaticWebAssetsLoader.UseStaticWebAssets(
+            app.ApplicationServices.GetRequiredService<IWebHostEnvironment>(), Configuration);
         app.ApplicationServices.GetRequiredService<HostedGrpcNetRemote>().ServerAddressesFeature =
             app.ServerFeatures.Get<IServerAddressesFeature>();
 

@@ -24,6 +24,7 @@ public class App : ComponentBase
             + "<base href=\"/\" />"
             + $"<link href=\"{FluentContent}css/reboot.css\" rel=\"stylesheet\" />"
             + $"<link href=\"{FluentContent}Microsoft.FluentUI.AspNetCore.Components.lcdo7z9xd2.bundle.scp.css\" rel=\"stylesheet\" />"
+            + "<link href=\"app.css\" rel=\"stylesheet\" />"
             + "<title>Telbezo Deploy</title>");
         builder.OpenComponent<HeadOutlet>(5);
         builder.AddComponentRenderMode(RenderMode.InteractiveServer);
