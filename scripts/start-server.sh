@@ -28,6 +28,11 @@ nohup moto_server -H 127.0.0.1 -p 5000 > "$RUN/logs/moto.log" 2>&1 &
 for _ in $(seq 60); do curl -sf -H "X-Vault-Token: dev-root" "$VAULT/v1/sys/auth" >/dev/null && curl -sf http://127.0.0.1:5000 >/dev/null && break; sleep 0.5; done
 AWS_ACCESS_KEY_ID=testing AWS_SECRET_ACCESS_KEY=testing AWS_DEFAULT_REGION=us-east-1 \
   aws --endpoint-url http://127.0.0.1:5000 s3 mb s3://deploy >/dev/null
+# Sample Velopack feed and asset (stubs/velopack) for the worker's /worker/vpk endpoints, as VpkProduct.Care
+for f in "$ROOT"/stubs/velopack/releases.*.json "$ROOT"/stubs/velopack/*.nupkg; do
+  AWS_ACCESS_KEY_ID=testing AWS_SECRET_ACCESS_KEY=testing AWS_DEFAULT_REGION=us-east-1 \
+    aws --endpoint-url http://127.0.0.1:5000 s3 cp "$f" "s3://deploy/Care/$(basename "$f")" >/dev/null
+done
 
 # The sample client in Vault: entity, AppRole, secrets, and a first token for the worker
 json() { python3 -c "import json,sys; d=json.load(sys.stdin); print(eval('d'+sys.argv[1]))" "$1"; }
@@ -56,7 +61,7 @@ git -C "$RUN/deploy-config" push -q origin main
 python3 - "$ROOT" "$RUN/feed" "${SAMPLE_VERSION:-1.0.0}" <<'PY'
 import os, sys, zipfile
 root, feed, sample_version = sys.argv[1:4]
-for pid, version in (("sample-x64", sample_version), ("webapp-x64", "1.0.0")):
+for pid, version in (("sample-x64", sample_version), ("webapp-x64", "1.0.0"), ("traefik-x64", "1.0.0")):
   nuspec = f'<?xml version="1.0"?><package><metadata><id>{pid}</id><version>{version}</version><authors>sample</authors><description>Sample product</description></metadata></package>'
   with zipfile.ZipFile(os.path.join(feed, f"{pid}.{version}.nupkg"), "w") as z:
     z.writestr(f"{pid}.nuspec", nuspec)

@@ -9,7 +9,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=/tmp/telbezo
 source "$RUN/worker.env"
 dotnet build "$ROOT/004_TelbezoDeployWorker/TelbezoDeploy.Worker.csproj" --nologo -v q
-APP="$RUN/worker/telbezo-deploy-worker-x64-1.0.0"
+APP="$RUN/worker/Telbezo.Deploy.Worker-x64-1.0.0"
 mkdir -p "$RUN/worker/.deploy-standin" "$APP"
 cp -r "$ROOT/004_TelbezoDeployWorker/bin/Debug/net10.0/." "$APP/"
 cd "$APP"

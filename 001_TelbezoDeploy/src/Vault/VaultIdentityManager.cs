@@ -420,7 +420,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         var content = JsonSerializer.Serialize(new
         {
             alias_name = roleId ?? "",
-            mount_accessor = mountAccessor.AsT0
+            alias_mount_accessor = mountAccessor.AsT0
         });
 
         var response1 = await _httpClient.PostAsync("v1/identity/lookup/entity", new StringContent(content));

@@ -167,6 +167,7 @@ public class VelopackWorkerActor(
             {
                 _logger.LogDebug("Got content for {file} ", vf.FileName);
                 response.Data = apiRes.Response.Data;
+                _ = Directory.CreateDirectory(_packagePath);
                 await File.WriteAllBytesAsync(file, response.Data.ToByteArray());
             }
             if (!string.IsNullOrEmpty(apiRes?.Response?.DownloadUrl))

@@ -17,10 +17,10 @@ public class ConfigurationActorTests : IClassFixture<ConfigurationFixture>
     {
         var m = _f.Manager;
         Assert.Equal(["client1"], (await m.GetClientNames()).AsT0);
-        Assert.Equal(["sample-x64", "webapp-x64"], (await m.GetClient("client1")).AsT0.Products!);
+        Assert.Equal(["sample-x64", "webapp-x64", "traefik-x64", "Telbezo.Deploy.Worker-x64"], (await m.GetClient("client1")).AsT0.Products!);
         Assert.True((await m.GetClient("nobody")).IsT1);
-        Assert.Equal(["sample-x64", "webapp-x64"], (await m.GetProductNames()).AsT0);
-        Assert.Equal("none", (await m.GetProduct("webapp-x64")).AsT0.Source);
+        Assert.Equal(["sample-x64", "Telbezo.Deploy.Worker-x64", "traefik-x64", "webapp-x64"], (await m.GetProductNames()).AsT0);
+        Assert.Equal("none", (await m.GetProduct("Telbezo.Deploy.Worker-x64")).AsT0.Source);
         Assert.Equal("1.0.0", (await m.GetProductsOfClient("client1")).AsT0["webapp-x64"]);
 
         var variables = (await m.GetVariables("client1", "sample-x64")).AsT0;
