@@ -14,6 +14,9 @@ mkdir -p "$RUN/worker/.deploy-standin" "$APP"
 cp -r "$ROOT/004_TelbezoDeployWorker/bin/Debug/net10.0/." "$APP/"
 cd "$APP"
 ./Deploy/Deploy --target install > /dev/null
+# The worker's settings sit beside it, so a worker it starts itself (StartWorkerCommand) has them too.
+cat > appsettings.Production.json <<JSON
+{ "Worker": { "Path": "$RUN/worker", "ServerAddress": "https://localhost:5001", "Token": "$WORKER_TOKEN", "Url": "http://127.0.0.1:5090" } }
+JSON
 export SSL_CERT_FILE="$RUN/tls/ca.pem"
-exec ./Telbezo.Deploy.Worker --Worker:Path="$RUN/worker" --Worker:ServerAddress=https://localhost:5001 \
-  --Worker:Token="$WORKER_TOKEN" --Worker:Url=http://127.0.0.1:5090 "$@"
+exec ./Telbezo.Deploy.Worker "$@"

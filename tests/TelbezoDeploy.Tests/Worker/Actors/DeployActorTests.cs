@@ -59,6 +59,17 @@ public class DeployActorTests : IDisposable
     }
 
     [Fact]
+    public async Task DeployArtifact_PackageWithoutDeployTool_AnswersNotDoneAndKeepsOlderVersion()
+    {
+        var older = Directory.CreateDirectory(Path.Combine(_base, "sample-app-0.9.0")).FullName;
+
+        var done = await Deploy(HttpStatusCode.OK, withDeployTool: false);
+
+        Assert.False(done.Success);
+        Assert.True(Directory.Exists(older));
+    }
+
+    [Fact]
     public async Task DeployCertificate_StoresSignedCertificateForCertHelper()
     {
         var deployer = SpawnDeployer(HttpStatusCode.OK);
@@ -71,13 +82,13 @@ public class DeployActorTests : IDisposable
         Assert.Equal(Client, CertHelper.GetName(cert));
     }
 
-    private Task<DeployDone> Deploy(HttpStatusCode artifactStatus)
-        => _system.Root.RequestAsync<DeployDone>(SpawnDeployer(artifactStatus), new DeployArtifact(Client, "sample-app-1.0.0.nupkg", "install", "http://localhost/artifacts?downloadToken=t"), TimeSpan.FromMinutes(2));
+    private Task<DeployDone> Deploy(HttpStatusCode artifactStatus, bool withDeployTool = true)
+        => _system.Root.RequestAsync<DeployDone>(SpawnDeployer(artifactStatus, withDeployTool), new DeployArtifact(Client, "sample-app-1.0.0.nupkg", "install", "http://localhost/artifacts?downloadToken=t"), TimeSpan.FromMinutes(2));
 
-    private PID SpawnDeployer(HttpStatusCode artifactStatus)
+    private PID SpawnDeployer(HttpStatusCode artifactStatus, bool withDeployTool = true)
     {
         var root = _system.Root;
-        var http = new ArtifactsDouble(artifactStatus, CreatePackage());
+        var http = new ArtifactsDouble(artifactStatus, CreatePackage(withDeployTool));
         var downloader = root.Spawn(Props.FromProducer(() => new DownloadActor(http, Token, NullLogger<DownloadActor>.Instance)));
         var freePort = root.Spawn(Props.FromProducer(() => new FreePortActor(NullLogger<FreePortActor>.Instance)));
         var products = root.Spawn(Props.FromFunc(_ => Task.CompletedTask));
@@ -119,7 +130,7 @@ public class DeployActorTests : IDisposable
         return deployer;
     }
 
-    private static byte[] CreatePackage()
+    private static byte[] CreatePackage(bool withDeployTool)
     {
         using var mem = new MemoryStream();
         using (var zip = new ZipArchive(mem, ZipArchiveMode.Create))
@@ -128,7 +139,10 @@ public class DeployActorTests : IDisposable
             {
                 writer.Write("{\n  \"Urls\": \"http://localhost:5000\", // tdFreeport\n  \"Greeting\": \"hello #{Who}\"\n}\n");
             }
-            zip.CreateEntryFromFile(FindDeployStandIn(), "Deploy/Deploy");
+            if (withDeployTool)
+            {
+                zip.CreateEntryFromFile(FindDeployStandIn(), "Deploy/Deploy");
+            }
         }
         return mem.ToArray();
     }
