@@ -27,7 +27,7 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
     public async Task RunDeploy_ReportsProductsToCoordinator()
     {
         var dir = Directory.CreateTempSubdirectory("remote-").FullName;
-        var port = FreePort();
+        var port = ServerHostFixture.FreePort();
         var pfx = Path.Combine(dir, "server.pfx");
         using var cert = CreateLocalhostCertificate();
         await File.WriteAllBytesAsync(pfx, cert.Export(X509ContentType.Pfx));
@@ -104,13 +104,4 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
 
     [DllImport("libc")]
     private static extern int setenv(string name, string value, int overwrite);
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 }
