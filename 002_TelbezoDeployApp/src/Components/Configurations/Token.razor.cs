@@ -42,7 +42,7 @@ namespace Telbezo.Deploy.App.Components.Configurations
             var token = await this.ConfigService.CreateToken();
             // Re-reads the info so the page reflects the token the service uses after creation.
             this.TokenInfo = await this.ConfigService.GetTokenInfo();
-            this.DialogService.ShowInfo(token, "Neuer Token");
+            await this.DialogService.ShowInfoAsync(token, "Neuer Token");
         }
 
         private async Task RenewToken()
