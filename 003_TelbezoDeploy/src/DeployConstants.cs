@@ -22,7 +22,7 @@ public static class DeployConstants
     /// <summary>
     /// The products are installed side by side with the worker in its base path.
     /// </summary>
-    public static string GetPathOfProducts(string basePath, string clientName) => basePath;
+    public static string GetPathOfProducts(string basePath, string clientName) => Path.Combine(basePath, clientName);
 
     public static string GetPathOfTraefikConfig(string basePath, string clientName) => Path.Combine(GetPathOfProducts(basePath, clientName), PathOfTraefikConfig);
 

@@ -22,12 +22,13 @@ public static partial class RegexHelpers
     }
 
     /// <summary>
-    /// A product folder is named like an artifact without extension.
+    /// A product folder is named like an artifact without extension and lies in the products
+    /// folder of its client (DeployConstants.GetPathOfProducts), which names the client.
     /// </summary>
-    public static (string productName, string target, string version, string label, string detail, string canary) ParseDirectory(DirectoryInfo directory)
+    public static (string productName, string target, string version, string clientName, string detail, string canary) ParseDirectory(DirectoryInfo directory)
     {
-        var (productName, target, version, label, detail, canary, _) = directory.Name.ParseArtifactName();
-        return (productName, target, version, label, detail, canary);
+        var (productName, target, version, _, detail, canary, _) = directory.Name.ParseArtifactName();
+        return (productName, target, version, directory.Parent?.Name ?? string.Empty, detail, canary);
     }
 
     public static string GetName(string productName, string target, string version = "", string label = "", string detail = "", string canary = "", string extension = "")

@@ -22,7 +22,7 @@ public class ArtifactNameTests
 
         Assert.Equal((product, target, version, label, detail, canary, ext), parts);
         Assert.Equal(name, RegexHelpers.GetName(parts.productName, parts.target, parts.Item3, parts.Item4, parts.Item5, parts.canary, parts.Item7));
-        Assert.Equal((product, target, version, label, detail, canary), RegexHelpers.ParseDirectory(new DirectoryInfo(Path.Combine(Path.GetTempPath(), name))));
+        Assert.Equal((product, target, version, "client1", detail, canary), RegexHelpers.ParseDirectory(new DirectoryInfo(Path.Combine(Path.GetTempPath(), "client1", name))));
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class DeployActorTests : IDisposable
         var done = await Deploy(HttpStatusCode.OK);
 
         Assert.True(done.Success);
-        var folder = Path.Combine(_base, "sample-app-1.0.0");
+        var folder = Path.Combine(_base, Client, "sample-app-1.0.0");
         var settings = File.ReadAllText(Path.Combine(folder, "appsettings.json"));
         Assert.Contains("\"Greeting\": \"hello sample\"", settings);
         Assert.Matches(@"""Urls"": ""http://localhost:(?!5000)\d+"", // tdFreeport", settings);
@@ -61,7 +61,7 @@ public class DeployActorTests : IDisposable
     [Fact]
     public async Task DeployArtifact_PackageWithoutDeployTool_AnswersNotDoneAndKeepsOlderVersion()
     {
-        var older = Directory.CreateDirectory(Path.Combine(_base, "sample-app-0.9.0")).FullName;
+        var older = Directory.CreateDirectory(Path.Combine(_base, Client, "sample-app-0.9.0")).FullName;
 
         var done = await Deploy(HttpStatusCode.OK, withDeployTool: false);
 
