@@ -48,7 +48,7 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
         });
         Assert.True(installed.Item1, installed.Item3);
 
-        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        var settings = new Dictionary<string, string?>
         {
             ["Hosting:Cert"] = pfx,
             ["Sentry:Dsn"] = "",
@@ -60,8 +60,12 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
             ["Deploy:GitReposPath"] = Path.Combine(dir, "gitrepos"),
             ["Deploy:DeployConfigUrl"] = Path.Combine(fixture.WorkDir, "config"),
             ["Deploy:AdvertisedUrl"] = $"https://localhost:{port}",
-        }).Build();
-        using var server = await Telbezo.Deploy.Program.CreateHostBuilder([], configuration, $"https://localhost:{port}").StartAsync();
+        };
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
+        // The host reads the appsettings.json copied beside the tests after this configuration;
+        // the same settings as command line arguments come after that file.
+        string[] args = settings.Select(x => $"--{x.Key}={x.Value}").ToArray();
+        using var server = await Telbezo.Deploy.Program.CreateHostBuilder(args, configuration, $"https://localhost:{port}").StartAsync();
         var updates = new BlockingCollection<UpdateClient>();
         server.Services.GetRequiredService<ActorSystem>().EventStream.Subscribe<UpdateClient>(updates.Add);
         string token;
