@@ -11,5 +11,9 @@ public class DeployNugetSource
 
     public string Url { get; set; } = string.Empty;
 
-    public PackageSource ToPackageSource() => new(Url, Name);
+    /// <summary>
+    /// The configured sources by name, as the artifacts and the configuration look them up.
+    /// </summary>
+    public static Dictionary<string, PackageSource> ToPackageSources(IEnumerable<DeployNugetSource> sources) =>
+        sources.ToDictionary(x => x.Name, x => new PackageSource(x.Url, x.Name), StringComparer.OrdinalIgnoreCase);
 }

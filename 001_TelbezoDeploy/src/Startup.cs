@@ -60,7 +60,7 @@ public class Startup
         services.AddSingleton<VaultCertificatesCache>();
         services.AddTransient(sp => new VaultConfigurationManager(CreateVaultClient(sp), sp.GetRequiredService<ILogger<VaultConfigurationManager>>()));
         services.AddSingleton<Func<IDeployIdentityManager>>(sp => () => new VaultIdentityManager(
-            new VaultConfigurationManager(CreateVaultClient(sp), sp.GetRequiredService<ILogger<VaultConfigurationManager>>()),
+            sp.GetRequiredService<VaultConfigurationManager>(),
             sp.GetRequiredService<VaultCertificatesCache>(),
             sp.GetRequiredService<IDeployConfigurationManager>(),
             CreateVaultClient(sp),
@@ -82,8 +82,7 @@ public class Startup
         // Artifacts
         services.AddSingleton<WellknownArtifactsRepository>();
         services.AddSingleton<IArtifactsRepositoryProvider>(sp => new ArtifactsRepositoryProvider(
-            sp.GetRequiredService<IOptions<DeployConfiguration>>().Value.NugetSources
-                .ToDictionary(x => x.Name, x => x.ToPackageSource(), StringComparer.OrdinalIgnoreCase),
+            DeployNugetSource.ToPackageSources(sp.GetRequiredService<IOptions<DeployConfiguration>>().Value.NugetSources),
             sp.GetRequiredService<WellknownArtifactsRepository>(),
             sp.GetRequiredService<ILogger<ArtifactsRepositoryProvider>>()));
         services.AddSingleton(sp => new LocalArtifactsRepository(

@@ -24,7 +24,7 @@ public class ConfigurationActor : IActor
         ILogger<GitRepositoryConfigurationManager> configurationLogger)
     {
         var config = options.Value;
-        var nugetSources = config.NugetSources.ToDictionary(x => x.Name, x => x.ToPackageSource(), StringComparer.OrdinalIgnoreCase);
+        var nugetSources = DeployNugetSource.ToPackageSources(config.NugetSources);
         var yamlProvider = new GitRepoConfigurationYamlProvider(config.DeployConfigUrl, config.GitReposPath, configurationLogger);
         _configurationManager = new GitRepositoryWithEnrichedVersionInfoConfigurationManager(yamlProvider,
             config.GitReposPath, nugetSources, configurationLogger);

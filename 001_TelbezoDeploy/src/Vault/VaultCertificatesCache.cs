@@ -1,5 +1,6 @@
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Extensions.Logging;
+using Telbezo.Deploy.Helper;
 
 namespace Telbezo.Deploy.Vault;
 
@@ -74,7 +75,7 @@ public class VaultCertificatesCache
         }
 
         _certsByClient = _certsBySerial.Values
-            .GroupBy(x => x.GetNameInfo(X509NameType.SimpleName, false), StringComparer.OrdinalIgnoreCase)
+            .GroupBy(CertHelper.GetName, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(x => x.Key, x => x.OrderByDescending(c => c.NotAfter).ToArray(), StringComparer.OrdinalIgnoreCase);
         return true;
     }
