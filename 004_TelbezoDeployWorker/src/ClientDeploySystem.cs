@@ -294,11 +294,9 @@ public class ClientDeploySystem
                             }
                             if (NupkgExtractor.IsExcludeEntry(entry))
                                 continue;
-                            var stream = entry.Open();
                             // Files are written flat into productPath by entry name, without the
-                            // archive's folder structure.
-                            using var zipFile = new FileStream(Path.Combine(productPath, entry.Name), FileMode.Create, FileAccess.Write);
-                            await stream.CopyToAsync(zipFile);
+                            // archive's folder structure, and keep their stored file mode.
+                            System.IO.Compression.ZipFileExtensions.ExtractToFile(entry, Path.Combine(productPath, entry.Name), true);
                         }
                     }
                 }

@@ -131,6 +131,7 @@ public class Program {
 			if(loginOneOf.IsT0 && loginOneOf.AsT0) {
 				await cds.Initialize(CancellationToken.None);
 				var downloadOneOf = await cds.Download(productName, execute, asSudo, CancellationToken.None);
+				break;
 			}
 		}
 	}

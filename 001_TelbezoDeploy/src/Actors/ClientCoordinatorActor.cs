@@ -294,7 +294,9 @@ public class ClientCoordinatorActor : IActor
 
         var client = clientOrError.AsT0;
         var configured = productsOrError.AsT0;
-        foreach (var (productName, version) in configured)
+        // A first setup run reports no products; it gets the worker product alone, which it
+        // installs before it exits.
+        foreach (var (productName, version) in configured.Where(x => spi.Entries.Count > 0 || x.Key.StartsWith("Telbezo.Deploy.Worker")))
         {
             if (spi.Entries.Any(x => x.Name == productName && IsSameVersion(x.Version, version)))
                 continue;

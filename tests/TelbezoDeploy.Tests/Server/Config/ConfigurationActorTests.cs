@@ -20,7 +20,7 @@ public class ConfigurationActorTests : IClassFixture<ConfigurationFixture>
         Assert.Equal(["sample-x64", "webapp-x64", "traefik-x64", "Telbezo.Deploy.Worker-x64"], (await m.GetClient("client1")).AsT0.Products!);
         Assert.True((await m.GetClient("nobody")).IsT1);
         Assert.Equal(["sample-x64", "Telbezo.Deploy.Worker-x64", "traefik-x64", "webapp-x64"], (await m.GetProductNames()).AsT0);
-        Assert.Equal("none", (await m.GetProduct("Telbezo.Deploy.Worker-x64")).AsT0.Source);
+        Assert.Equal("local", (await m.GetProduct("Telbezo.Deploy.Worker-x64")).AsT0.Source);
         Assert.Equal("1.0.0", (await m.GetProductsOfClient("client1")).AsT0["webapp-x64"]);
 
         var variables = (await m.GetVariables("client1", "sample-x64")).AsT0;

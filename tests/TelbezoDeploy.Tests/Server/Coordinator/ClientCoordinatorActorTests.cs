@@ -85,9 +85,23 @@ public class ClientCoordinatorActorTests : IAsyncLifetime
         _config.Clients["c2"] = new Client("c2", Products: ["acme-api"], Envs: ["MODE=test"]);
         _config.Products["acme-api"] = new Product("acme-api", "default=9.9.9", "feed", "install-api");
 
-        var commands = await Report("c2");
+        var commands = await Report("c2", ("acme-app", "1.2.0"));
 
         Assert.DoesNotContain(commands, x => x is DeployArtifactCommand);
+    }
+
+    [Fact]
+    public async Task Report_OfFirstSetupRun_DeploysTheWorkerProductAlone()
+    {
+        WritePackage(Path.Combine(_dir, "feed"), "Telbezo.Deploy.Worker-x64", "1.0.0");
+        _config.Clients["c4"] = new Client("c4", Products: ["acme-api", "Telbezo.Deploy.Worker-x64"]);
+        _config.Products["acme-api"] = new Product("acme-api", "default=2.0.0", "feed", "install-api");
+        _config.Products["Telbezo.Deploy.Worker-x64"] = new Product("Telbezo.Deploy.Worker-x64", "default=1.0.0", "feed", "install");
+
+        var commands = await Report("c4");
+
+        var deploy = Assert.IsType<DeployArtifactCommand>(Assert.Single(commands, x => x is DeployArtifactCommand));
+        Assert.Equal("Telbezo.Deploy.Worker-x64-1.0.0.nupkg", deploy.ArtifactName);
     }
 
     [Fact]

@@ -38,6 +38,8 @@ public sealed class ServerHostFixture : IAsyncLifetime
         var repo = Path.Combine(WorkDir, "config");
         Directory.CreateDirectory(Path.Combine(repo, "clients"));
         await File.WriteAllTextAsync(Path.Combine(repo, "clients", "clients.yml"), "clients:\n  - name: client1\n  - name: client2\n");
+        Directory.CreateDirectory(Path.Combine(repo, "products"));
+        await File.WriteAllTextAsync(Path.Combine(repo, "products", "products.yml"), "products:\n  - name: tool-x64\n    versionInfo: default=1.0.0\n    source: feed\n");
         Git(repo, "init -q -b main");
         Git(repo, "add -A");
         Git(repo, "-c user.name=t -c user.email=t@localhost commit -q -m init");

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -18,13 +19,13 @@ namespace Telbezo.Deploy.Tests.Server;
 
 /// <summary>
 /// The server started as its Program starts it (Kestrel, https with a self-signed localhost
-/// certificate) and a ClientDeploySystem that logs in with a Vault token and runs its RunDeploy
-/// cycle over Proto.Remote on loopback.
+/// certificate) and a ClientDeploySystem that logs in with a Vault token, runs its RunDeploy
+/// cycle over Proto.Remote on loopback and then downloads a product as --download does.
 /// </summary>
 public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<ServerHostFixture>
 {
     [Fact]
-    public async Task RunDeploy_ReportsProductsToCoordinator()
+    public async Task RunDeploy_ReportsProductsToCoordinator_DownloadExecutesAFileOfTheProduct()
     {
         var dir = Directory.CreateTempSubdirectory("remote-").FullName;
         var port = ServerHostFixture.FreePort();
@@ -60,7 +61,12 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
             ["Deploy:GitReposPath"] = Path.Combine(dir, "gitrepos"),
             ["Deploy:DeployConfigUrl"] = Path.Combine(fixture.WorkDir, "config"),
             ["Deploy:AdvertisedUrl"] = $"https://localhost:{port}",
+            ["Deploy:NugetSources:0:Name"] = "feed",
+            ["Deploy:NugetSources:0:Url"] = Directory.CreateDirectory(Path.Combine(dir, "feed")).FullName,
         };
+        WriteToolPackage(Path.Combine(dir, "feed", "tool-x64.1.0.0.nupkg"));
+        // --download unpacks beside the program's own folder
+        var downloaded = new DirectoryInfo(AppContext.BaseDirectory).Parent!;
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
         // The host reads the appsettings.json copied beside the tests after this configuration;
         // the same settings as command line arguments come after that file.
@@ -85,14 +91,31 @@ public class RemoteRoundTripTests(ServerHostFixture fixture) : IClassFixture<Ser
             Assert.True(await Task.Run(() => updates.TryTake(out var update, TimeSpan.FromSeconds(60))
                 && update.ClientInfo.Name == "client1"
                 && update.ClientInfo.Products.Any(x => (x.Name, x.Version, x.Path) == ("sample-app", "1.0.0", product))));
+
+            await worker.Download("tool-x64", "tool.sh", false, CancellationToken.None);
+            Assert.True(File.Exists(Path.Combine(downloaded.GetDirectories("tool-x64-1.0.0*").Single().FullName, "ran")));
         }
         finally
         {
+            foreach (var folder in downloaded.GetDirectories("tool-x64-1.0.0*"))
+                folder.Delete(true);
             await worker.Reset();
             await server.StopAsync();
             Directory.Delete(state, true);
             Directory.Delete(dir, true);
         }
+    }
+
+    /// <summary>A package with one executable file, which marks the folder it runs in.</summary>
+    private static void WriteToolPackage(string path)
+    {
+        using var zip = ZipFile.Open(path, ZipArchiveMode.Create);
+        using (var nuspec = new StreamWriter(zip.CreateEntry("tool-x64.nuspec").Open()))
+            nuspec.Write("<?xml version=\"1.0\"?><package><metadata><id>tool-x64</id><version>1.0.0</version><authors>t</authors><description>t</description></metadata></package>");
+        var tool = zip.CreateEntry("bin/tool.sh");
+        tool.ExternalAttributes = Convert.ToInt32("100755", 8) << 16;
+        using var writer = new StreamWriter(tool.Open());
+        writer.Write("#!/bin/sh\ntouch ran\n");
     }
 
     private static X509Certificate2 CreateLocalhostCertificate()
