@@ -69,16 +69,16 @@ git -C "$RUN/deploy-config" push -q origin main
 python3 - "$ROOT" "$RUN/feed" "${SAMPLE_VERSION:-1.0.0}" <<'PY'
 import os, sys, zipfile
 root, feed, sample_version = sys.argv[1:4]
-def files(folder):
-  return [(os.path.join(d, n), os.path.relpath(os.path.join(d, n), folder)) for d, _, ns in os.walk(folder) for n in ns]
-sample = files(os.path.join(root, "stubs/sample-product")) + [(os.path.join(root, "stubs/Deploy/Deploy"), "Deploy/Deploy")]
-worker = dict((name, path) for path, name in files(os.path.join(root, "004_TelbezoDeployWorker/bin/Debug/net10.0")) + files(os.path.join(root, "stubs/worker-product")))
+def files(folder):  # name in the package -> path
+  return {os.path.relpath(os.path.join(d, n), folder): os.path.join(d, n) for d, _, ns in os.walk(folder) for n in ns}
+sample = files(os.path.join(root, "stubs/sample-product")) | {"Deploy/Deploy": os.path.join(root, "stubs/Deploy/Deploy")}
+worker = files(os.path.join(root, "004_TelbezoDeployWorker/bin/Debug/net10.0")) | files(os.path.join(root, "stubs/worker-product"))
 for pid, version, content in (("sample-x64", sample_version, sample), ("webapp-x64", "1.0.0", sample), ("traefik-x64", "1.0.0", sample),
-                              ("Telbezo.Deploy.Worker-x64", "1.0.0", [(path, name) for name, path in worker.items()])):
+                              ("Telbezo.Deploy.Worker-x64", "1.0.0", worker)):
   nuspec = f'<?xml version="1.0"?><package><metadata><id>{pid}</id><version>{version}</version><authors>sample</authors><description>Sample product</description></metadata></package>'
   with zipfile.ZipFile(os.path.join(feed, f"{pid}.{version}.nupkg"), "w") as z:
     z.writestr(f"{pid}.nuspec", nuspec)
-    for path, name in content:
+    for name, path in content.items():
       z.write(path, name)
 PY
 
