@@ -62,8 +62,7 @@ public class ClientComponent : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        // With an empty name no fetch runs and Products keeps whatever the last named client
-        // loaded.
+        // With an empty name no fetch runs and no configured products are listed.
         if (!string.IsNullOrEmpty(Client.Name) && DeployConfigurationManager is not null)
         {
             var productsOfClient = await DeployConfigurationManager.GetProductsOfClient(Client.Name);
@@ -71,6 +70,10 @@ public class ClientComponent : ComponentBase
             // A failed fetch yields an empty map, so the panel then lists no configured products
             // rather than keeping the previous client's.
             Products = productsOfClient.Match(p => p, _ => new Dictionary<string, string>());
+        }
+        else
+        {
+            Products = new Dictionary<string, string>();
         }
 
         await base.OnParametersSetAsync();

@@ -66,7 +66,7 @@ namespace Telbezo.Deploy.App.Components.Configurations
                     __builder.AddAttribute(1, "class", "flex flex-row items-center border border-error p-2 rounded");
                     __builder.AddMarkupContent(2, "<svg xmlns=\"http://www.w3.org/2000/svg\" class=\"h-6 w-6 text-error\" fill=\"none\" viewBox=\"0 0 24 24\" stroke=\"currentColor\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M12 9v2m0 4h.01m-6.938 4h13.856c1.54 0 2.502-1.667 1.732-3L13.732 4c-.77-1.333-2.694-1.333-3.464 0L3.34 16c-.77 1.333.192 3 1.732 3z\"></path></svg>\n\n            ");
                     __builder.AddMarkupContent(3, "<p class=\"text-lg m-2\">Der Token ist ein root-Token!</p>\n\n            ");
-                    __builder.OpenElement(4, "buton");
+                    __builder.OpenElement(4, "button");
                     __builder.AddAttribute(5, "class", "btn btn-sm m-2");
                     __builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CreateToken));
                     __builder.AddContent(7, "Neuen Token erzeugen");
@@ -86,7 +86,7 @@ namespace Telbezo.Deploy.App.Components.Configurations
                     __builder.AddContent(14, TokenInfo.ExpireTime.ToLocalTime().DateTime.ToString("dd.MM.yyyy HH:mm"));
                     __builder.CloseElement();
                     __builder.AddMarkupContent(15, "\n            ");
-                    __builder.OpenElement(16, "buton");
+                    __builder.OpenElement(16, "button");
                     __builder.AddAttribute(17, "class", "btn btn-sm m-2");
                     __builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, RenewToken));
                     __builder.AddContent(19, "Erneuern");
