@@ -53,7 +53,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
             }
 
             // An empty document or a "clients:" key with no value can leave this null.
-            if (data.Clients is null)
+            if (data?.Clients is null)
                 return Array.Empty<Client>();
 
             // Id is read but not passed to Client.

@@ -50,7 +50,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
                 return Array.Empty<Product>();
             }
 
-            if (data.Products is null)
+            if (data?.Products is null)
                 return Array.Empty<Product>();
 
             // MaxMemory is kept as text in YAML. Empty or non-integer values such as "2g" become

@@ -59,7 +59,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
                 return Array.Empty<Variable>();
             }
 
-            if (data.Variables is null)
+            if (data?.Variables is null)
                 return Array.Empty<Variable>();
 
             // Entries without a name are dropped. An empty per-entry field falls back to the
