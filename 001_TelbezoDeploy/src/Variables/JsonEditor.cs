@@ -1,4 +1,4 @@
-using System.Globalization;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -107,7 +107,7 @@ public static class JsonEditor
         }
 
         // Zusätzlich als Zahl erhalten, wenn der Wert in Wirklichkeit eine Zahl ist.
-        if (double.TryParse(trimmed, NumberStyles.Any, CultureInfo.InvariantCulture, out _))
+        if (Regex.IsMatch(trimmed, @"^-?(0|[1-9]\d*)(\.\d+)?([eE][+-]?\d+)?$"))
         {
             return trimmed;
         }
@@ -199,8 +199,9 @@ public static class JsonEditor
                 case JsonToken.EndArray:
                     {
                         // The root container pushed no segment, so the guard keeps the pop from
-                        // removing from an empty stack.
-                        if (stack.Count > 0)
+                        // removing from an empty stack; an array inside an array pushed none
+                        // either, so it pops none.
+                        if (stack.Count > 0 && (reader.TokenType == JsonToken.EndObject || containerIndexStack.Peek() < 0))
                         {
                             stack.RemoveAt(stack.Count - 1);
                         }

@@ -30,6 +30,32 @@ public class VariablesTests
     }
 
     [Fact]
+    public void JsonEditor_PathsAfterNestedArrays_ValuesThatAreNoJsonNumbersQuoted()
+    {
+        var json = "{ \"x\": { \"a\": [[1], [2]], \"b\": 5 }, \"n\": 0, \"z\": 0 }";
+
+        json = JsonEditor.ReplaceValue(json, "x:b", "6");
+        json = JsonEditor.ReplaceValue(json, "n", "1,000");
+        json = JsonEditor.ReplaceValue(json, "z", "01234");
+
+        var o = JObject.Parse(json);
+        Assert.Equal(6, (int?)o["x"]!["b"]);
+        Assert.Equal("1,000", (string?)o["n"]);
+        Assert.Equal("01234", (string?)o["z"]);
+    }
+
+    [Fact]
+    public async Task ReadConfiguration_FilesWithoutContentGiveNoEntries()
+    {
+        var provider = new YamlProvider([("clients.yml", "\n")], [("products.yml", "# none\n")], [("x64.yml", "\n")]);
+        var manager = new Probe(provider);
+
+        Assert.Empty((await manager.GetClientNames()).AsT0);
+        Assert.Empty((await manager.GetProductNames()).AsT0);
+        Assert.Empty(manager.Variables);
+    }
+
+    [Fact]
     public async Task ReadVariables_FileNameFillsEmptyFields()
     {
         var provider = new YamlProvider(
