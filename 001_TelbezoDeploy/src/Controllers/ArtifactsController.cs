@@ -25,7 +25,7 @@ public class ArtifactsController : ControllerBase
     }
 
     [HttpGet]
-    public async Task<FileStreamResult> Get(string downloadToken)
+    public async Task<IActionResult> Get(string downloadToken)
     {
         _logger.LogDebug("Get artifact");
         FileStreamResult? result = null;
@@ -54,6 +54,7 @@ public class ArtifactsController : ControllerBase
             _logger.LogWarning("empty identifier for artifact");
         }
         
-        return result;
+        // An unknown token, one of another client, or a missing artifact is not found.
+        return result is null ? NotFound() : result;
     }
 }

@@ -93,8 +93,7 @@ public class HttpJobsTests : IClassFixture<ServerHostFixture>
         var response = await Get("/artifacts?downloadToken=" + downloadToken, await NewToken("client1"));
         Assert.Equal("payload", await response.Content.ReadAsStringAsync());
 
-        // The controller has no result for another client's token: the request fails (a 500 on Kestrel).
         var otherToken = await NewToken("client2");
-        await Assert.ThrowsAsync<InvalidOperationException>(() => Get("/artifacts?downloadToken=" + downloadToken, otherToken));
+        Assert.Equal(HttpStatusCode.NotFound, (await Get("/artifacts?downloadToken=" + downloadToken, otherToken)).StatusCode);
     }
 }
