@@ -12,7 +12,7 @@ public class VaultTokensPricipalProvider
     private readonly Func<IDeployIdentityManager> _vaultIdentityManagerFactory;
     private readonly ILogger<VaultTokensPricipalProvider> _logger;
     private readonly IDictionary<string, (ClaimsPrincipal principal, DateTimeOffset validUntil)> _principals
-        = new SortedDictionary<string, (ClaimsPrincipal principal, DateTimeOffset validUntil)>();
+        = new System.Collections.Concurrent.ConcurrentDictionary<string, (ClaimsPrincipal principal, DateTimeOffset validUntil)>();
 
     private readonly AsyncLock _lock = new AsyncLock();
 
@@ -27,12 +27,13 @@ public class VaultTokensPricipalProvider
 
     public async Task<ClaimsPrincipal?> Get(string token)
     {
-        if (_principals.ContainsKey(token))
+        // Read and purged outside the lock: the dictionary is safe for concurrent use, and only the
+        // expired entry that was read is removed, not one that another caller just added.
+        if (_principals.TryGetValue(token, out var p))
         {
-            var p = _principals[token];
             if (p.validUntil > DateTimeOffset.Now)
                 return p.principal;
-            _principals.Remove(token);
+            _principals.Remove(new KeyValuePair<string, (ClaimsPrincipal principal, DateTimeOffset validUntil)>(token, p));
         }
 
         using (await _lock.LockAsync())

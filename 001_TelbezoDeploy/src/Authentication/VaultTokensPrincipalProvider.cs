@@ -23,19 +23,18 @@ public class VaultTokensPrincipalProvider
     {
         this.vaultIdentityManagerFactory = vaultIdentityManagerFactory;
         this.logger = logger;
-        _principals = new System.Collections.Generic.SortedDictionary<string, (ClaimsPrincipal Principal, System.DateTimeOffset ClaimExpiresAt)>();
+        _principals = new System.Collections.Concurrent.ConcurrentDictionary<string, (ClaimsPrincipal Principal, System.DateTimeOffset ClaimExpiresAt)>();
         _lock = new AsyncLock();
     }
 
     public async Task<ClaimsPrincipal?> Get(string token)
     {
-        // Fast path read outside the lock; an entry at or past its expiry falls through to the
-        // locked path, which purges and refreshes it.
+        // Fast path read outside the lock, which the concurrent dictionary allows; an entry at or
+        // past its expiry falls through to the locked path, which purges and refreshes it.
         if (_principals.TryGetValue(token, out (ClaimsPrincipal, DateTimeOffset) principalResult) && principalResult.Item2 > System.DateTimeOffset.Now)
             return principalResult.Item1;
 
-        // Serialises vault lookups and changes to the shared dictionary, which is not safe for
-        // concurrent writes.
+        // Serialises vault lookups and changes to the shared dictionary.
         using (await _lock.LockAsync())
         {
             // remove outdated tokens
