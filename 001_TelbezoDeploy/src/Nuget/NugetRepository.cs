@@ -65,16 +65,17 @@ namespace Telbezo.Deploy.Nuget
             catch (FatalProtocolException)
             {
                 // Protocol failures, such as an unreachable feed, return null without logging;
-                // other errors fall through to the length check.
+                // other errors are logged and return null too, as the stream may hold part of the
+                // package.
                 return null;
             }
             catch (Exception ex)
             {
                 _logger?.LogError(ex, "NugetArtifactsRepository.Get");
+                return null;
             }
 
-            // An empty stream, from a failed or missing download, is reported as null rather than
-            // returned.
+            // An empty stream, from a missing package, is reported as null rather than returned.
             return packageStream?.Length > 0 ? packageStream : null;
         }
 

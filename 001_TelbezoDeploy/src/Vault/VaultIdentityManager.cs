@@ -96,6 +96,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         {
             await InitializeClient(clientName, clientId.AsT0);
             roleId = await GetRoleId(roleName);
+            if (roleId.IsError())
+            {
+                return roleId.AsT1;
+            }
         }
         
         // Every existing secret id for the role is destroyed before a new one is created. After
