@@ -41,8 +41,14 @@ public class GitRepositoryConfigurationManager
         // Detached while rebuilding so change events raised by Rebuild do not start a second Load;
         // Load runs once afterwards.
         _yamlProvider.ConfigurationChanged -= _yamlProvider_ConfigurationChanged;
-        await _yamlProvider.Rebuild();
-        _yamlProvider.ConfigurationChanged += _yamlProvider_ConfigurationChanged;
+        try
+        {
+            await _yamlProvider.Rebuild();
+        }
+        finally
+        {
+            _yamlProvider.ConfigurationChanged += _yamlProvider_ConfigurationChanged;
+        }
         await Load();
     }
 

@@ -55,6 +55,7 @@ public class InwxDNSClient
         catch (Exception e)
         {
             _logger.LogError(e, "Inwx: NameServerIno");
+            await apiClient.AccountLogout();
             return;
         }
 
@@ -64,8 +65,9 @@ public class InwxDNSClient
         {
             _logger.LogDebug("Inwx: Check {name}:{io}", name, ip);
 
-            // Find record for the name.
-            var record = domainInfo.Records.SingleOrDefault(r => r.name.Equals(name, StringComparison.Ordinal));
+            // Find record for the name; of several records with this name, one of the type we poll
+            // comes first.
+            var record = domainInfo.Records.OrderBy(r => r.type != type).FirstOrDefault(r => r.name.Equals(name, StringComparison.Ordinal));
             // Stays -1 when there is no record, but it is read only when a record was found.
             int recId = record?.id ?? -1;
             if (record != null)
@@ -124,7 +126,8 @@ public class InwxDNSClient
 
         _logger.LogDebug("Inwx: done");
 
-        // Logout is reached only on the normal path; the early returns above do not log out.
+        // Logout is reached on the normal path and after a failed zone query; a failed login has
+        // no session to end.
         await apiClient.AccountLogout();
     }
 }
