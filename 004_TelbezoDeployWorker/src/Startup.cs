@@ -155,12 +155,13 @@ public class Startup
 		return Results.NotFound();
 	}
 
-	private static async Task<IResult> Restart(HttpContext context, DeployExecutionStrategy executionStrategy)
+	private static async Task<IResult> Restart(HttpContext context, DeployExecutionStrategy executionStrategy, ClientDeploySystemConfig settings)
 	{
 		Log.Debug("restart: {path}", context.Request.Path);
 		var path = context.Request.Form["path"].ToString();
 		Log.Information("Restarting service '{path}'...", path);
-		if (!string.IsNullOrEmpty(path)) {
+		// Only a product folder below Worker.Path, where the worker installs its products, is restarted.
+		if (!string.IsNullOrEmpty(path) && Path.GetFullPath(path).StartsWith(Path.TrimEndingDirectorySeparator(Path.GetFullPath(settings.Path)) + Path.DirectorySeparatorChar, StringComparison.Ordinal)) {
 			executionStrategy.WithSudo = true;
 			executionStrategy.Execute(path, ["--target restart"]);
 		}
