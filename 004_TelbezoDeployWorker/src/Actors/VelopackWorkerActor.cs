@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Text;
 using Google.Protobuf;
 using OneOf;
@@ -24,7 +25,8 @@ public class VelopackWorkerActor(
 
     private readonly TimeSpan _cacheTimeSpan = TimeSpan.FromMinutes(2);
     private  readonly Dictionary<string, (DateTime TimeStamp, string Json)> _velopackAssetFeeds = [];
-    private readonly List<string> _askServer = [];
+    // GetAsset goes on after its awaits while the actor handles other requests, on other threads.
+    private readonly ConcurrentDictionary<string, bool> _askServer = new(StringComparer.OrdinalIgnoreCase);
 
     public async Task ReceiveAsync(IContext context)
     {
@@ -120,7 +122,8 @@ public class VelopackWorkerActor(
         }
     }
 
-    private string GetFileName(string artifactName) => Path.Combine(_packagePath, artifactName);
+    // Only the file name part is used, so every asset stays inside the package folder.
+    private string GetFileName(string artifactName) => Path.Combine(_packagePath, Path.GetFileName(artifactName));
 
     private async Task<GetVelopackFileResponse> GetAsset(IContext context, GetVelopackFileRequest vf)
     {
@@ -130,7 +133,7 @@ public class VelopackWorkerActor(
         };
         var file = GetFileName(vf.FileName);
 
-        if (_askServer.Contains(vf.FileName, StringComparer.OrdinalIgnoreCase))
+        if (_askServer.ContainsKey(vf.FileName))
         {
             for (int i = 0; i < 20; i++)
             {
@@ -155,20 +158,32 @@ public class VelopackWorkerActor(
         }
         else
         {
-            _askServer.Add(vf.FileName);
+            _ = _askServer.TryAdd(vf.FileName, true);
             _logger.LogDebug("Ask Server to get {file}.", vf.FileName);
-            var apiRes = await context.RequestAsync<ServerResponse<GetVelopackFileResponse>>(
+            ServerResponse<GetVelopackFileResponse> apiRes;
+            try
+            {
+                apiRes = await context.RequestAsync<ServerResponse<GetVelopackFileResponse>>(
                     _workerPID(),
                     new ServerRequest<GetVelopackFileRequest>(vf),
                     Constants.HttpClientDownloadTimeout
                 );
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "GetVelopackFileRequest: GetAsset");
+                _ = _askServer.TryRemove(vf.FileName, out _);
+                return response;
+            }
 
             if (apiRes.Response?.Data?.Length > 0)
             {
                 _logger.LogDebug("Got content for {file} ", vf.FileName);
                 response.Data = apiRes.Response.Data;
                 _ = Directory.CreateDirectory(_packagePath);
-                await File.WriteAllBytesAsync(file, response.Data.ToByteArray());
+                // Written beside and then moved, so the file only exists once it is complete.
+                await File.WriteAllBytesAsync(file + ".part", response.Data.ToByteArray());
+                File.Move(file + ".part", file, true);
             }
             if (!string.IsNullOrEmpty(apiRes?.Response?.DownloadUrl))
             {
@@ -191,7 +206,7 @@ public class VelopackWorkerActor(
                 _logger.LogDebug("Got no content for {file} ", vf.FileName);
 
             }
-            _ = _askServer.Remove(vf.FileName); ;
+            _ = _askServer.TryRemove(vf.FileName, out _);
 
         }
 
@@ -234,16 +249,20 @@ public class VelopackWorkerActor(
             }
             try
             {
-                using FileStream fileStream = File.Create(fileName);
+                // Written beside and then moved, so a failed copy leaves no file to hand out.
+                using FileStream fileStream = File.Create(fileName + ".part");
                 var stream = downloadResponse.StreamResponse.AsT0;
                 await stream.CopyToAsync(fileStream);
                 fileStream.Close();
                 stream.Dispose();
+                File.Move(fileName + ".part", fileName, true);
                 _logger?.LogDebug("Download {artifactName} done", artifactName);
             }
             catch (Exception ex)
             {
                 _logger?.LogError(ex, "Download {artifactName}", artifactName);
+                File.Delete(fileName + ".part");
+                downloadResponse.StreamResponse.AsT0.Dispose();
                 return new ErrorResponse(ex.GetBaseException().Message);
             }
 
