@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
@@ -276,13 +277,14 @@ public class ProductsActor : IActor
                 if (!string.IsNullOrEmpty(cpu))
                 {
                     // The value is parsed with the current culture first, then with ',' swapped to
-                    // '.', then with '.' swapped to ','. This way "12,5" and "12.5" both parse
-                    // whatever the server locale is, and an unparseable value becomes 0.
-                    var pcpu = float.TryParse(cpu, out var xcpu)
+                    // '.', then with '.' swapped to ','. No group separators are allowed, so "12,5"
+                    // and "12.5" both parse whatever the server locale is, and an unparseable value
+                    // becomes 0.
+                    var pcpu = float.TryParse(cpu, NumberStyles.Float, null, out var xcpu)
                         ? xcpu
-                        : (float.TryParse(cpu.Replace(",", "."), out var ycpu)
+                        : (float.TryParse(cpu.Replace(",", "."), NumberStyles.Float, null, out var ycpu)
                             ? ycpu
-                            : (float.TryParse(cpu.Replace(".", ","), out var zcpu)
+                            : (float.TryParse(cpu.Replace(".", ","), NumberStyles.Float, null, out var zcpu)
                                 ? zcpu
                                 : 0));
                     // Zero, whether measured or from a failed parse, is left out of Info instead
@@ -298,9 +300,9 @@ public class ProductsActor : IActor
                     var memory = m.Groups["memory"].Value;
                     if (!string.IsNullOrEmpty(memory))
                     {
-                        var pmemory = float.TryParse(memory, out var xmemory) ? xmemory
-                            : float.TryParse(memory.Replace(",", "."), out var ymemory) ? ymemory
-                            : float.TryParse(memory.Replace(".", ","), out var zmemory) ? zmemory
+                        var pmemory = float.TryParse(memory, NumberStyles.Float, null, out var xmemory) ? xmemory
+                            : float.TryParse(memory.Replace(",", "."), NumberStyles.Float, null, out var ymemory) ? ymemory
+                            : float.TryParse(memory.Replace(".", ","), NumberStyles.Float, null, out var zmemory) ? zmemory
                             : 0;
                         if (pmemory != 0)
                         {
@@ -349,8 +351,9 @@ public class ProductsActor : IActor
                 Path = path
             };
 
-        // The whole tree is searched, and the first executable found is the one used.
-        var file = Directory.GetFiles(path, RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "Deploy.exe" : "Deploy", SearchOption.AllDirectories)?.FirstOrDefault();
+        // The whole tree is searched, and the first executable found is the one used; a missing
+        // folder has none.
+        var file = !Directory.Exists(path) ? null : Directory.GetFiles(path, RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "Deploy.exe" : "Deploy", SearchOption.AllDirectories)?.FirstOrDefault();
 
         if (!string.IsNullOrEmpty(file))
         {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.Extensions.Logging.Abstractions;
 using Proto;
 using Telbezo.Deploy.Messages;
@@ -71,6 +72,36 @@ public class ProductsActorTests : IDisposable
         var info = await system.Root.RequestAsync<ProductInfo>(pid, new GetProductInfoByPath(_product), TimeSpan.FromSeconds(30));
 
         Assert.Equal(("Sample-App", "1.2.3", ServiceState.Stopped), (info.Name, info.Version, info.State));
+        await system.ShutdownAsync();
+    }
+
+    [Fact]
+    public void AnalyseListResult_CpuAndMemoryWithDecimalPoint_OnGermanHost()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var result = ProductsActor.AnalyseListResult($"{DeployConstants.ListResultStart}\nService: Sample-App;1.2.3;Running;/opt/sample;;12.4;30.4\n{DeployConstants.ListResultEnd}");
+
+            var product = Assert.Single(result.AsT0);
+            Assert.Equal(("12%", "30MB"), (product.Info["cpu"], product.Info["memory"]));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public async Task GetProductInfoByPath_MissingFolder_IsUnspecified()
+    {
+        var system = new ActorSystem();
+        var pid = system.Root.Spawn(Props.FromProducer(() => new ProductsActor(new ProductsActor.Config(), NullLogger<ProductsActor>.Instance)));
+
+        var info = await system.Root.RequestAsync<ProductInfo>(pid, new GetProductInfoByPath(Path.Combine(_base, "Gone-App-1.2.3")), TimeSpan.FromSeconds(10));
+
+        Assert.Equal(("1.2.3", ServiceState.Unspecified), (info.Version, info.State));
         await system.ShutdownAsync();
     }
 
