@@ -206,8 +206,8 @@ namespace Telbezo.Deploy.Worker.Actors
                     _currentDeployArtifactStarted.Add(startedEntry);
                     // The deployer gets five minutes to answer. On timeout or failure the task
                     // faults, the started entry is still removed, and no follow-up RunDeploy is
-                    // sent.
-                    context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), TimeSpan.FromMinutes(5)).ContinueWith(x =>
+                    // sent. The completion runs on the actor's own thread, between other messages.
+                    context.ReenterAfter(context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), TimeSpan.FromMinutes(5)), x =>
                     {
                         // On a first setup run the process exits once the single deploy has
                         // completed, whether or not it succeeded, and the started entry is left in
@@ -250,7 +250,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     // must handle all three command types.
                     Task<DeployDone> t = context.RequestAsync<DeployDone>(_config.DeployerActor, context.Message, TimeSpan.FromMinutes(5));
 
-                    t.ContinueWith(x =>
+                    context.ReenterAfter(t, x =>
                     {
                         try
                         {
