@@ -299,16 +299,22 @@ public class ClientDeploySystem
                             System.IO.Compression.ZipFileExtensions.ExtractToFile(entry, Path.Combine(productPath, entry.Name), true);
                         }
                     }
+                    else
+                    {
+                        return new ErrorResponse(downloadResponse?.StreamResponse.AsT1.GetErrorMessage() ?? "Download failed");
+                    }
                 }
             }
         }
         catch (TimeoutException)
         {
             _logger.LogWarning("Timeout");
+            return new ErrorResponse("Timeout Downloading " + productName);
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "Download");
+            return new ErrorResponse(ex.GetBaseException().Message);
         }
         _logger.LogDebug("Download {product} done", productName);
 

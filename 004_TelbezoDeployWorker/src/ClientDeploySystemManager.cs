@@ -114,7 +114,7 @@ public class ClientDeploySystemManager : IAsyncDisposable
         else
         {
             _logger.LogWarning("Not connected: {name}, {reason}", clientDeploySystem.ClientName, result.AsT1.Text);
-            await clientDeploySystem.Reset();
+            await DisposeWorker2(clientDeploySystem.ClientName);
         }
 
         // The "Connected" metric is sent only when the start succeeded and returned true.
