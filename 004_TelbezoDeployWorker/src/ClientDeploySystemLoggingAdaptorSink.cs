@@ -15,7 +15,7 @@ namespace Telbezo.Deploy.Worker;
 public class ClientDeploySystemLoggingAdaptorSink : ILogEventSink
 {
     private readonly System.Timers.Timer _timer;
-    private readonly Dictionary<string, ClientDeploySystem> _systems = new();
+    private readonly ConcurrentDictionary<string, ClientDeploySystem> _systems = new();
     private readonly ConcurrentQueue<LogMessageEntry> _queue = new();
 
     public ClientDeploySystemLoggingAdaptorSink()
@@ -83,7 +83,7 @@ public class ClientDeploySystemLoggingAdaptorSink : ILogEventSink
 
         if (!cds.ClientName.Contains(cds.ClientName))
         {
-            _systems.Add(cds.ClientName, cds);
+            _ = _systems.TryAdd(cds.ClientName, cds);
             return;
         }
 
@@ -102,7 +102,7 @@ public class ClientDeploySystemLoggingAdaptorSink : ILogEventSink
         // system leaves a newer one under that name in place.
         if (_systems.TryGetValue(cds.ClientName, out var cds2) && cds == cds2)
         {
-            _systems.Remove(cds.ClientName);
+            _ = _systems.TryRemove(cds.ClientName, out _);
         }
     }
 

@@ -78,6 +78,7 @@ public class DeployExecutionStrategy
         catch (Exception e)
         {
             _logger.LogError(e, "deploy");
+            File.Delete(tempLog);
             return new ErrorResponse(e.GetBaseException().Message);
         }
 

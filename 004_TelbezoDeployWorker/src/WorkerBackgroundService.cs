@@ -132,10 +132,11 @@ public class WorkerBackgroundService : BackgroundService
             }
 
             // Either the manager's token or the host's token cuts the pause short.
-            CancellationToken linkedToken =
+            using CancellationTokenSource linkedSource =
                 CancellationTokenSource.CreateLinkedTokenSource(
                     _manager.GetCancellationToken(),
-                    cancellationToken).Token;
+                    cancellationToken);
+            CancellationToken linkedToken = linkedSource.Token;
 
             try
             {
