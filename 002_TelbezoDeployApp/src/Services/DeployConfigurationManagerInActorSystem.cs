@@ -14,10 +14,10 @@ namespace Telbezo.Deploy.App.Services
     /// </summary>
     public class DeployConfigurationManagerInActorSystem : IDeployConfigurationManager, IDisposable
     {
-        Intercom cz;
+        Intercom _intercom;
         public DeployConfigurationManagerInActorSystem(Intercom intercom)
         {
-            cz = intercom;
+            _intercom = intercom;
         }
 
         /// <summary>
@@ -26,22 +26,22 @@ namespace Telbezo.Deploy.App.Services
         /// </summary>
         Proto.PID GetPid() => new Proto.PID
         {
-            Address = cz.System.Address,
+            Address = _intercom.System.Address,
             Id = DeployService.ConfigurationActorName
         };
 
         public async Task<OneOf<Client, ErrorResponse>> GetClient(string name)
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetClient", name),
                 Constants.RequestTimeout);
-            // A flagged or null reply becomes an error carrying the exception text; if ex is null
+            // A flagged or null reply becomes an error carrying the exception text; if msg is empty
             // the message is just "failed: ".
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
-            } else if (o is OneOf<Client, ErrorResponse> r)
+                return new ErrorResponse("failed: " + msg);
+            } else if (response is OneOf<Client, ErrorResponse> r)
             {
                 return r;
             }
@@ -54,15 +54,15 @@ namespace Telbezo.Deploy.App.Services
 
         public async Task<OneOf<string[], ErrorResponse>> GetClientNames()
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetClientNames", null),
                 Constants.RequestTimeout);
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
+                return new ErrorResponse("failed: " + msg);
             }
-            else if (o is OneOf<string[], ErrorResponse> r)
+            else if (response is OneOf<string[], ErrorResponse> r)
             {
                 return r;
             }
@@ -74,14 +74,14 @@ namespace Telbezo.Deploy.App.Services
 
         public async Task<OneOf<Product, ErrorResponse>> GetProduct(string name)
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetProduct", name),
                 Constants.RequestTimeout);
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
-            } else if (o is OneOf<Product, ErrorResponse> r)
+                return new ErrorResponse("failed: " + msg);
+            } else if (response is OneOf<Product, ErrorResponse> r)
             {
                 return r;
             }
@@ -93,15 +93,15 @@ namespace Telbezo.Deploy.App.Services
 
         public async Task<OneOf<string[], ErrorResponse>> GetProductNames()
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetProductNames", null),
                 Constants.RequestTimeout);
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
+                return new ErrorResponse("failed: " + msg);
             }
-            else if (o is OneOf<string[], ErrorResponse> r)
+            else if (response is OneOf<string[], ErrorResponse> r)
             {
                 return r;
             }
@@ -113,15 +113,15 @@ namespace Telbezo.Deploy.App.Services
 
         public async Task<OneOf<IDictionary<string, string>, ErrorResponse>> GetProductsOfClient(string clientName)
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetProductsOfClient", clientName),
                 Constants.RequestTimeout);
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
+                return new ErrorResponse("failed: " + msg);
             }
-            else if (o is OneOf<IDictionary<string, string>, ErrorResponse> r)
+            else if (response is OneOf<IDictionary<string, string>, ErrorResponse> r)
             {
                 return r;
             }
@@ -135,14 +135,14 @@ namespace Telbezo.Deploy.App.Services
             string clientName,
             string artifactName)
         {
-            var (o, b, ex) = await cz.System.Root.RequestSave<object>(
+            var (response, isError, msg) = await _intercom.System.Root.RequestSave<object>(
                 GetPid(),
                 new GetDeploymentConfiguration("GetVariables", clientName, artifactName),
                 Constants.RequestTimeout);
-            if (b || o == null)
+            if (isError || response == null)
             {
-                return new ErrorResponse("failed: " + ex);
-            } else if (o is OneOf<IDictionary<string, string>, ErrorResponse> r)
+                return new ErrorResponse("failed: " + msg);
+            } else if (response is OneOf<IDictionary<string, string>, ErrorResponse> r)
             {
                 return r;
             }
