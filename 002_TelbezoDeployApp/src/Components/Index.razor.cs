@@ -63,7 +63,7 @@ public class Index : ComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<TokenCompoment>(0);
+        builder.OpenComponent<TokenComponent>(0);
         builder.CloseComponent();
 
         builder.AddMarkupContent(1, "<h2 class=\"text-xl\">Verbundene Clients</h2>");

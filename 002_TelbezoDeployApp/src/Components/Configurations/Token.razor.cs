@@ -11,7 +11,7 @@ namespace Telbezo.Deploy.App.Components.Configurations
     /// Blazor component that shows the vault token state; renders a warning with a create button
     /// for a root token, otherwise the expiry time with a renew button.
     /// </summary>
-    public class TokenCompoment : ComponentBase
+    public class TokenComponent : ComponentBase
     {
         [Inject]
         private IDialogService DialogService { get; set; } = default!;
