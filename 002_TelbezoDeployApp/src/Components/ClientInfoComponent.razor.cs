@@ -90,8 +90,7 @@ public class ClientInfoComponent: ComponentBase, IDialogContentComponent<Telbezo
         // the page.
         builder.OpenComponent<FluentTooltip>(4);
         builder.AddComponentParameter(5, "Anchor", id);
-        // The parameter is nullable, so the value is cast to match its type.
-        builder.AddComponentParameter(6, "Position", (TooltipPosition?)TooltipPosition.Right);
+        builder.AddComponentParameter(6, "Position", TooltipPosition.Right);
         builder.AddComponentParameter(7, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(0, tooltip)));
         builder.CloseComponent();
 
