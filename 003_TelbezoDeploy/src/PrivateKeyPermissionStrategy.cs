@@ -208,7 +208,7 @@ public class PrivateKeyPermissionStrategy
                 {
                     // GetRSAPrivateKey returns null for non-RSA keys, and a failure here leaves
                     // privateKey null so the "Private key not found" branch reports it.
-                    privateKey = cert.GetRSAPrivateKey() as RSA;
+                    privateKey = cert.GetRSAPrivateKey();
                 }
                 catch (Exception ex)
                 {
