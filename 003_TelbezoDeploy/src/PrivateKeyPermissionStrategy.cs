@@ -47,7 +47,7 @@ public class PrivateKeyPermissionStrategy
         // Rules are read as SIDs so they can be compared with the translated identity. Inherited
         // rules count, so Read granted through a parent folder also makes this return Already.
         var alreadyAdded = fInfo.GetAccessControl()
-            .GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier))
+            .GetAccessRules(true, true, typeof(SecurityIdentifier))
             .OfType<FileSystemAccessRule>()
             .Where(r => identity.Equals(r.IdentityReference))
             .FirstOrDefault();
@@ -120,7 +120,7 @@ public class PrivateKeyPermissionStrategy
     {
         _logger?.LogDebug("Using identity '{identity}'", identityName);
         var ntAccount = new NTAccount(identityName);
-        return ntAccount.Translate(typeof(System.Security.Principal.SecurityIdentifier));
+        return ntAccount.Translate(typeof(SecurityIdentifier));
     }
 
     /// <summary>
