@@ -183,10 +183,10 @@ public class PrivateKeyPermissionStrategy
             using var store = new X509Store(StoreName.My, location, OpenFlags.ReadOnly);
             store.Open(OpenFlags.ReadOnly);
 
-            var cers = store.Certificates.Find(X509FindType.FindByThumbprint, thumb, false);
+            var certs = store.Certificates.Find(X509FindType.FindByThumbprint, thumb, false);
 
             // The first match that has a private key wins. Matches without one are only logged.
-            foreach (var item in cers)
+            foreach (var item in certs)
             {
                 if (item.HasPrivateKey)
                 {
