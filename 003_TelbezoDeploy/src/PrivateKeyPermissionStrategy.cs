@@ -47,7 +47,7 @@ public class PrivateKeyPermissionStrategy
         // Rules are read as SIDs so they can be compared with the translated identity. Inherited
         // rules count, so Read granted through a parent folder also makes this return Already.
         var alreadyAdded = fInfo.GetAccessControl()
-            .GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier))
+            .GetAccessRules(true, true, typeof(SecurityIdentifier))
             .OfType<FileSystemAccessRule>()
             .Where(r => identity.Equals(r.IdentityReference))
             .FirstOrDefault();
@@ -120,7 +120,7 @@ public class PrivateKeyPermissionStrategy
     {
         _logger?.LogDebug("Using identity '{identity}'", identityName);
         var ntAccount = new NTAccount(identityName);
-        return ntAccount.Translate(typeof(System.Security.Principal.SecurityIdentifier));
+        return ntAccount.Translate(typeof(SecurityIdentifier));
     }
 
     /// <summary>
@@ -183,10 +183,10 @@ public class PrivateKeyPermissionStrategy
             using var store = new X509Store(StoreName.My, location, OpenFlags.ReadOnly);
             store.Open(OpenFlags.ReadOnly);
 
-            var cers = store.Certificates.Find(X509FindType.FindByThumbprint, thumb, false);
+            var certs = store.Certificates.Find(X509FindType.FindByThumbprint, thumb, false);
 
             // The first match that has a private key wins. Matches without one are only logged.
-            foreach (var item in cers)
+            foreach (var item in certs)
             {
                 if (item.HasPrivateKey)
                 {
@@ -208,7 +208,7 @@ public class PrivateKeyPermissionStrategy
                 {
                     // GetRSAPrivateKey returns null for non-RSA keys, and a failure here leaves
                     // privateKey null so the "Private key not found" branch reports it.
-                    privateKey = cert.GetRSAPrivateKey() as RSA;
+                    privateKey = cert.GetRSAPrivateKey();
                 }
                 catch (Exception ex)
                 {
