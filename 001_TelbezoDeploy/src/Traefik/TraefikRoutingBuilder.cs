@@ -25,16 +25,16 @@ public class TraefikRoutingBuilder
 
 	public async Task<OneOf<bool, ErrorResponse>> IsDelayedShutdown(string productName)
 	{
-		OneOf<Product, ErrorResponse> oneOf;
+		OneOf<Product, ErrorResponse> productOrError;
 		OneOf<Product, ErrorResponse> oneOf2 = await configurationManager.GetProduct(productName);
-		oneOf = oneOf2;
-		if (oneOf.IsT1)
+		productOrError = oneOf2;
+		if (productOrError.IsT1)
 		{
-			return (OneOf<bool, ErrorResponse>)oneOf.AsT1;
+			return (OneOf<bool, ErrorResponse>)productOrError.AsT1;
 		}
 		// A product counts as delayed shutdown when at least one of its routing rules has a
 		// non-empty path prefix. This is the same condition that makes Build give weight 1.
-		return OneOf<bool, ErrorResponse>.FromT0(GetTraefikRuleFromLabels(oneOf.AsT0.Labels).Where(((string Rule, TraefikRoutingType Type, string Host, string PathPrefix) x) => !string.IsNullOrEmpty(x.PathPrefix)).Any());
+		return OneOf<bool, ErrorResponse>.FromT0(GetTraefikRuleFromLabels(productOrError.AsT0.Labels).Where(((string Rule, TraefikRoutingType Type, string Host, string PathPrefix) x) => !string.IsNullOrEmpty(x.PathPrefix)).Any());
 	}
 
 	private async Task<TraefikRoutingConfigEntry[]> GetServiceUrlsFromLabels(string clientName, IEnumerable<Product> products, Dictionary<string, (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[]> rules)
@@ -45,37 +45,37 @@ public class TraefikRoutingBuilder
 		{
 			string labels = await ReplaceVariablesWithValues(clientName, product.Name, product.Labels);
 			labels = await ReplaceFunctionsWithValues(clientName, labels);
-			(string Name, TraefikRoutingType Type, string Url)[] source = (from x in ExtractTraefikServiceFromLabels(labels)
+			(string Name, TraefikRoutingType Type, string Url)[] urls = (from x in ExtractTraefikServiceFromLabels(labels)
 				select (x.Name, x.Type, x.Url)).ToArray();
-			if (source.Length != 0)
+			if (urls.Length != 0)
 			{
-				serviceUrls.Add(product.Name, source.Select(((string Name, TraefikRoutingType Type, string Url) x) => (x.Type, x.Url)).ToArray());
+				serviceUrls.Add(product.Name, urls.Select(((string Name, TraefikRoutingType Type, string Url) x) => (x.Type, x.Url)).ToArray());
 			}
 		}
 		// The counter runs across all products and rules, so entry names stay unique even if
 		// products share a rule index.
 		int i = 1;
-		foreach (var item in serviceUrls)
+		foreach (var productUrls in serviceUrls)
 		{
-			if (item.Value.Length == 0)
+			if (productUrls.Value.Length == 0)
 			{
 				continue;
 			}
-			if (!rules.TryGetValue(item.Key, out (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] value))
+			if (!rules.TryGetValue(productUrls.Key, out (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] value))
 			{
 				continue;
 			}
-			(string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] array = value;
-			for (int num = 0; num < array.Length; num++)
+			(string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] productRules = value;
+			for (int index = 0; index < productRules.Length; index++)
 			{
-				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) tuple = array[num];
+				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) rule = productRules[index];
 				// Only service URLs whose type matches the rule's type are kept. The entry can end
 				// up with no servers.
-				TraefikRoutingConfigEndpoint[] servers = (from x in item.Value.Where(((TraefikRoutingType Type, string Url) x) => x.Type == tuple.Type)
+				TraefikRoutingConfigEndpoint[] servers = (from x in productUrls.Value.Where(((TraefikRoutingType Type, string Url) x) => x.Type == rule.Type)
 					select new TraefikRoutingConfigEndpoint(string.Empty, x.Url, 0)).ToArray();
-				TraefikRoutingType type = tuple.Type;
-				TraefikRoutingConfigEntry item2 = new TraefikRoutingConfigEntry(type, $"{item.Key}-{i++}", tuple.Host, servers, "", null);
-				result.Add(item2);
+				TraefikRoutingType type = rule.Type;
+				TraefikRoutingConfigEntry entry = new TraefikRoutingConfigEntry(type, $"{productUrls.Key}-{i++}", rule.Host, servers, "", null);
+				result.Add(entry);
 			}
 		}
 		return result.ToArray();
@@ -88,91 +88,91 @@ public class TraefikRoutingBuilder
 		var getProductsTasks = (from x in spi.Entries.Where((Messages.ProductInfo x) => x.State == ServiceState.Running).Select((Messages.ProductInfo x) => x.Name).Distinct()
 			select configurationManager.GetProduct(x)).ToArray();
 		await Task.WhenAll(getProductsTasks);
-		Task<OneOf<Product, ErrorResponse>> task = getProductsTasks.Where((Task<OneOf<Product, ErrorResponse>> x) => x.Result.IsT1).FirstOrDefault();
-		if (task != null)
+		Task<OneOf<Product, ErrorResponse>> failed = getProductsTasks.Where((Task<OneOf<Product, ErrorResponse>> x) => x.Result.IsT1).FirstOrDefault();
+		if (failed != null)
 		{
-			return (OneOf<TraefikRoutingConfigEntry[], ErrorResponse>)task.Result.AsT1;
+			return (OneOf<TraefikRoutingConfigEntry[], ErrorResponse>)failed.Result.AsT1;
 		}
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[]> rules = new Dictionary<string, (string, TraefikRoutingType, string, string)[]>();
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string[] Prefixes)[]> middlewaresStrip = new Dictionary<string, (string, TraefikRoutingType, string[])[]>();
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string Regex, string Replacement)[]> middlewaresReplace = new Dictionary<string, (string, TraefikRoutingType, string, string)[]>();
-		List<Product> list = getProductsTasks.Select((Task<OneOf<Product, ErrorResponse>> x) => x.Result.AsT0).ToList();
-		foreach (Product product in list)
+		List<Product> runningProducts = getProductsTasks.Select((Task<OneOf<Product, ErrorResponse>> x) => x.Result.AsT0).ToList();
+		foreach (Product product in runningProducts)
 		{
 			string labels = await ReplaceVariablesWithValues(spi.ClientName, product.Name, product.Labels);
 			labels = await ReplaceFunctionsWithValues(spi.ClientName, labels);
-			(string Rule, TraefikRoutingType Type, string, string)[] array = GetTraefikRuleFromLabels(labels).ToArray();
+			(string Rule, TraefikRoutingType Type, string, string)[] productRules = GetTraefikRuleFromLabels(labels).ToArray();
 			// Add throws on a duplicate key, but names were made distinct above, so each product
 			// appears once here.
-			rules.Add(product.Name, array);
-			(string Rule, TraefikRoutingType Type, string[] Prefixes)[] array2 = GetTraefikMiddlewareStripPrefixFromLabels(labels).ToArray();
-			if (array2.Length != 0)
+			rules.Add(product.Name, productRules);
+			(string Rule, TraefikRoutingType Type, string[] Prefixes)[] stripPrefixes = GetTraefikMiddlewareStripPrefixFromLabels(labels).ToArray();
+			if (stripPrefixes.Length != 0)
 			{
-				middlewaresStrip.Add(product.Name, array2);
+				middlewaresStrip.Add(product.Name, stripPrefixes);
 			}
-			(string Rule, TraefikRoutingType Type, string Regex, string Replacement)[] array3 = GetTraefikMiddlewareReplacePathRegexFromLabels(labels).ToArray();
-			if (array3.Length != 0)
+			(string Rule, TraefikRoutingType Type, string Regex, string Replacement)[] replacePathRegexes = GetTraefikMiddlewareReplacePathRegexFromLabels(labels).ToArray();
+			if (replacePathRegexes.Length != 0)
 			{
-				middlewaresReplace.Add(product.Name, array3);
+				middlewaresReplace.Add(product.Name, replacePathRegexes);
 			}
 		}
-		List<TraefikRoutingConfigEntry> list2 = new List<TraefikRoutingConfigEntry>();
+		List<TraefikRoutingConfigEntry> entries = new List<TraefikRoutingConfigEntry>();
 		// The same running filter is applied again. Products whose rules failed to load are
 		// excluded by the ContainsKey check.
 		IEnumerable<Messages.ProductInfo> products = spi.Entries.OrderBy((Messages.ProductInfo x) => x.Name).ThenByDescending((Messages.ProductInfo x) => x.Version).Where((Messages.ProductInfo x) => x.State == ServiceState.Running)
 			.Where((Messages.ProductInfo x) => rules.ContainsKey(x.Name));
-		foreach (IGrouping<string, Messages.ProductInfo> item in products.GroupBy((Messages.ProductInfo x) => x.Name))
+		foreach (IGrouping<string, Messages.ProductInfo> versions in products.GroupBy((Messages.ProductInfo x) => x.Name))
 		{
 			// Entries are sorted by name, then version descending, so Last() in each group is the
 			// lowest version; its endpoint count and version drive the loop and weights.
-			Messages.ProductInfo product2 = item.Last();
-			for (int i = 0; i < product2.Endpoints.Count; i++)
+			Messages.ProductInfo lowest = versions.Last();
+			for (int i = 0; i < lowest.Endpoints.Count; i++)
 			{
-				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) tuple = rules[item.Key].Skip(i).FirstOrDefault();
-				if (tuple.Type == TraefikRoutingType.None)
+				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) rule = rules[versions.Key].Skip(i).FirstOrDefault();
+				if (rule.Type == TraefikRoutingType.None)
 				{
 					continue;
 				}
-				TraefikRoutingConfigEndpoint[] array4 = item.SelectMany((Messages.ProductInfo x) => from xx in x.Endpoints
-					select new TraefikRoutingConfigEndpoint(x.Version, xx, (string.IsNullOrEmpty(tuple.PathPrefix) || x.Version != product2.Version) ? 0 : 1)).ToArray();
+				TraefikRoutingConfigEndpoint[] endpoints = versions.SelectMany((Messages.ProductInfo x) => from endpoint in x.Endpoints
+					select new TraefikRoutingConfigEndpoint(x.Version, endpoint, (string.IsNullOrEmpty(rule.PathPrefix) || x.Version != lowest.Version) ? 0 : 1)).ToArray();
 				// The name has the form "<product>-<index>[-<rule>]". Build drops empty parts, so
 				// an empty rule gives "<product>-<index>".
-				string rname = Build($"{product2.Name}-{i}", tuple.Rule);
-				List<TraefikRoutingConfigMiddleware> list3 = new List<TraefikRoutingConfigMiddleware>();
-				if (middlewaresStrip.TryGetValue(item.Key, out (string Rule, TraefikRoutingType Type, string[] Prefixes)[] array5))
+				string entryName = Build($"{lowest.Name}-{i}", rule.Rule);
+				List<TraefikRoutingConfigMiddleware> middlewares = new List<TraefikRoutingConfigMiddleware>();
+				if (middlewaresStrip.TryGetValue(versions.Key, out (string Rule, TraefikRoutingType Type, string[] Prefixes)[] stripPrefixMiddlewares))
 				{
-					list3.AddRange(from x in array5
-						select new TraefikRoutingConfigStripPrefixMiddleware(Build(rname, x.Rule, "mw"), x.Prefixes));
+					middlewares.AddRange(from x in stripPrefixMiddlewares
+						select new TraefikRoutingConfigStripPrefixMiddleware(Build(entryName, x.Rule, "mw"), x.Prefixes));
 				}
-				if (middlewaresReplace.TryGetValue(item.Key, out (string Rule, TraefikRoutingType Type, string Regex, string Replacement)[] array6))
+				if (middlewaresReplace.TryGetValue(versions.Key, out (string Rule, TraefikRoutingType Type, string Regex, string Replacement)[] replacePathRegexMiddlewares))
 				{
-					list3.AddRange(from x in array6
-						select new TraefikRoutingConfigReplacePathRegexMiddleware(Build(rname, x.Rule, "mw"), x.Regex, x.Replacement));
+					middlewares.AddRange(from x in replacePathRegexMiddlewares
+						select new TraefikRoutingConfigReplacePathRegexMiddleware(Build(entryName, x.Rule, "mw"), x.Regex, x.Replacement));
 				}
-				list2.Add(new TraefikRoutingConfigEntry(tuple.Type, rname, tuple.Rule, array4, tuple.PathPrefix, list3.ToArray()));
+				entries.Add(new TraefikRoutingConfigEntry(rule.Type, entryName, rule.Rule, endpoints, rule.PathPrefix, middlewares.ToArray()));
 			}
 		}
-		return OneOf<TraefikRoutingConfigEntry[], ErrorResponse>.FromT0(list2.ToArray());
+		return OneOf<TraefikRoutingConfigEntry[], ErrorResponse>.FromT0(entries.ToArray());
 	}
 
 	private async Task<string> ReplaceFunctionsWithValues(string clientName, string labels)
 	{
 		IEnumerable<(string, string, string)> enumerable = FunctionHelper.ExtractFunctions(labels);
-		foreach (var (text, parameter, matchValue) in enumerable)
+		foreach (var (name, parameter, matchValue) in enumerable)
 		{
-			log?.LogInformation("PreparePipeline {func}", text);
-			if (text == "traefik_add_all_hosts_rule")
+			log?.LogInformation("PreparePipeline {func}", name);
+			if (name == "traefik_add_all_hosts_rule")
 			{
-				OneOf<Client, ErrorResponse> oneOf = await configurationManager.GetClient(clientName);
-				if (oneOf.IsError())
+				OneOf<Client, ErrorResponse> clientOrError = await configurationManager.GetClient(clientName);
+				if (clientOrError.IsError())
 				{
-					log?.LogError("GetClient {error}", oneOf.AsT1.GetErrorMessage());
+					log?.LogError("GetClient {error}", clientOrError.AsT1.GetErrorMessage());
 					// If the client lookup fails, the labels become an empty string, so this
 					// product yields no rules or middlewares.
 					return string.Empty;
 				}
-				Client result = oneOf.AsSuccess();
-				string newValue = TraefikAddAllHostsRule(result, parameter);
+				Client client = clientOrError.AsSuccess();
+				string newValue = TraefikAddAllHostsRule(client, parameter);
 				// Every occurrence of the matched call text is replaced, including repeats of the
 				// same call.
 				labels = labels.Replace(matchValue, newValue);
@@ -180,7 +180,7 @@ public class TraefikRoutingBuilder
 			else
 			{
 				// An unknown function is left in the labels unchanged.
-				log?.LogWarning("function not defined {name}", text);
+				log?.LogWarning("function not defined {name}", name);
 			}
 		}
 		return labels;
@@ -192,35 +192,35 @@ public class TraefikRoutingBuilder
 	/// "(Host(`a`) || Host(`b`)) &amp;&amp; PathPrefix(`/x`)". With no hosts and no parameter the
 	/// result is "".
 	/// </summary>
-	internal static string TraefikAddAllHostsRule(Client c, string parameter)
+	internal static string TraefikAddAllHostsRule(Client client, string parameter)
 	{
-		string[] array = (from x in c.IpSans.Split(',').Union(c.AltNames.Split(',')).Union(c.TdAppDomainName.Split(','))
+		string[] hosts = (from x in client.IpSans.Split(',').Union(client.AltNames.Split(',')).Union(client.TdAppDomainName.Split(','))
 				.Select((string x) => x.Trim())
 				.Where((string x) => !string.IsNullOrEmpty(x))
 				.Distinct()
 			select x).OrderBy((string x) => x).ToArray();
-		List<string> list = new List<string>();
-		if (array.Length != 0)
+		List<string> parts = new List<string>();
+		if (hosts.Length != 0)
 		{
-			list.Add("(" + string.Join(" || ", array.Select((string x) => "Host(`" + x + "`)")) + ")");
+			parts.Add("(" + string.Join(" || ", hosts.Select((string x) => "Host(`" + x + "`)")) + ")");
 		}
 		if (!string.IsNullOrEmpty(parameter))
 		{
-			list.Add(parameter.Trim());
+			parts.Add(parameter.Trim());
 		}
-		return string.Join(" && ", list);
+		return string.Join(" && ", parts);
 	}
 
 	private async Task<string> ReplaceVariablesWithValues(string clientName, string productName, string labels)
 	{
-		Regex vars = VariableHelpers.VariablePattern();
+		Regex variablePattern = VariableHelpers.VariablePattern();
 		// Variables are fetched only when the labels contain a variable. This uses AsT0 directly,
 		// so an error result throws.
-		if (vars.IsMatch(labels))
+		if (variablePattern.IsMatch(labels))
 		{
-			OneOf<IDictionary<string, string>, ErrorResponse> oneOf = await configurationManager.GetVariables(clientName, productName);
-			VariableDictionary dict = VariableDictionaryHelper.Create(oneOf.AsT0);
-			labels = VariableDictionaryHelper.EvaluateAndApplyJson(dict, labels, oneOf.AsT0);
+			OneOf<IDictionary<string, string>, ErrorResponse> variables = await configurationManager.GetVariables(clientName, productName);
+			VariableDictionary dictionary = VariableDictionaryHelper.Create(variables.AsT0);
+			labels = VariableDictionaryHelper.EvaluateAndApplyJson(dictionary, labels, variables.AsT0);
 		}
 		return labels;
 	}
@@ -235,23 +235,23 @@ public class TraefikRoutingBuilder
 
 	private static IEnumerable<(string MiddlewareName, TraefikRoutingType Type, string[] Prefixes)> GetTraefikMiddlewareStripPrefixFromLabels(string labels)
 	{
-		foreach (var item in from x in YamlRegexHelpers.ExtractTraefikMiddlewaresFromLabels(labels)
+		foreach (var middleware in from x in YamlRegexHelpers.ExtractTraefikMiddlewaresFromLabels(labels)
 			where string.Equals(x.Middleware, "stripprefix", StringComparison.OrdinalIgnoreCase)
 			select x)
 		{
 			// This needs a "prefixes" key, otherwise it throws KeyNotFoundException. The value is
 			// split on commas with no trimming.
-			yield return (item.Name, "http".Equals(item.Type, StringComparison.OrdinalIgnoreCase) ? TraefikRoutingType.Http : TraefikRoutingType.Tcp, item.Config["prefixes"].Split(','));
+			yield return (middleware.Name, "http".Equals(middleware.Type, StringComparison.OrdinalIgnoreCase) ? TraefikRoutingType.Http : TraefikRoutingType.Tcp, middleware.Config["prefixes"].Split(','));
 		}
 	}
 
 	private static IEnumerable<(string MiddlewareName, TraefikRoutingType Type, string Regex, string Replacement)> GetTraefikMiddlewareReplacePathRegexFromLabels(string labels)
 	{
-		var mw = from x in YamlRegexHelpers.ExtractTraefikMiddlewaresFromLabels(labels)
+		var groups = from x in YamlRegexHelpers.ExtractTraefikMiddlewaresFromLabels(labels)
 			where string.Equals(x.Middleware, "replacepathregex", StringComparison.OrdinalIgnoreCase)
 			group x by new { x.Name, x.Type } into x
 			select x;
-		foreach (var group in mw)
+		foreach (var group in groups)
 		{
 			TraefikRoutingType type = ("http".Equals(group.Key.Type, StringComparison.OrdinalIgnoreCase) ? TraefikRoutingType.Http : TraefikRoutingType.Tcp);
 			string regex = group.Where(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config.ContainsKey("regex")).Select(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config["regex"]).FirstOrDefault();
