@@ -11,7 +11,6 @@ public class ClientsController : ControllerBase
     [HttpGet]
     public string Get()
     {
-        var result = User?.Identity?.Name ?? string.Empty;
-        return result;
+        return User?.Identity?.Name ?? string.Empty;
     }
 }

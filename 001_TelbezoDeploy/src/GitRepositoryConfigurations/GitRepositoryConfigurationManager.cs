@@ -95,8 +95,7 @@ public class GitRepositoryConfigurationManager
             await Load();
         }
 
-        var clients = _clients.Select(x => x.Name).ToArray();
-        return clients;
+        return _clients.Select(x => x.Name).ToArray();
     }
 
     public async Task<OneOf<Product, ErrorResponse>> GetProduct(string name)
@@ -118,8 +117,7 @@ public class GitRepositoryConfigurationManager
             await Load();
         }
 
-        var products = _products.Select(x => x.Name).ToArray();
-        return products;
+        return _products.Select(x => x.Name).ToArray();
     }
 
     public async Task<OneOf<IDictionary<string, string>, ErrorResponse>> GetProductsOfClient(string clientName)

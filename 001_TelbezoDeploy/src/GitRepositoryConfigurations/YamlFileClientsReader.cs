@@ -57,8 +57,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
                 return Array.Empty<Client>();
 
             // Id is read but not passed to Client.
-            var result = data.Clients.OrderBy(x => x.Name).Select(x => new Client(x.Name, x.AltNames, x.IpSans, x.OtherSans, x.UriSans, x.Products, x.DeploymentGroup, x.VariablesGroup, x.Hosts, x.KeyType, x.TdAppDomainName, x.Envs)).ToArray();
-            return result;
+            return data.Clients.OrderBy(x => x.Name).Select(x => new Client(x.Name, x.AltNames, x.IpSans, x.OtherSans, x.UriSans, x.Products, x.DeploymentGroup, x.VariablesGroup, x.Hosts, x.KeyType, x.TdAppDomainName, x.Envs)).ToArray();
         }
 
         /// <summary>

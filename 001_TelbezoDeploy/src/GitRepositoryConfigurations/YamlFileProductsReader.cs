@@ -56,11 +56,9 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
             // MaxMemory is kept as text in YAML. Empty or non-integer values such as "2g" become
             // 0, and "512" becomes 512. The YAML key is versionInfo, which maps to the Product's
             // versions info.
-            var result = data.Products.OrderBy(x => x.Name).Select(x => new Product(x.Name, x.VersionInfo, x.Source, x.Pipeline, x.Labels, x.ScriptBeforeCert,
+            return data.Products.OrderBy(x => x.Name).Select(x => new Product(x.Name, x.VersionInfo, x.Source, x.Pipeline, x.Labels, x.ScriptBeforeCert,
                x.CopyCertTo, x.CopyKeyTo, x.ScriptAfterCert, x.RemovePipeline, x.ArtifactType, !string.IsNullOrEmpty(x.MaxMemory) && int.TryParse(x.MaxMemory, out var maxm) ? maxm : 0))
                 .ToArray();
-
-            return result;
         }
 
         /// <summary>

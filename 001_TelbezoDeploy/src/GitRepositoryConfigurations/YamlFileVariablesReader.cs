@@ -81,8 +81,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
                 .ToArray();
 
             // One variable listing "a, b" becomes two records, one per product.
-            var singleProductPerVariableArray = variables.SelectMany(ExtractProducts).ToArray();
-            return singleProductPerVariableArray;
+            return variables.SelectMany(ExtractProducts).ToArray();
         }
 
         internal static IEnumerable<Variable> ExtractProducts(Variable v)

@@ -81,8 +81,7 @@ namespace Telbezo.Deploy.Nuget
 
         public async Task<string> GetLatest(string name)
         {
-            var details = ParseName(name);
-            string? packageId = details.packageId;
+            string? packageId = ParseName(name).packageId;
 
             if (string.IsNullOrEmpty(packageId))
             {
@@ -126,10 +125,7 @@ namespace Telbezo.Deploy.Nuget
 
         public static (string? packageId, string? version) ParseName(string name)
         {
-            var u = RegexHelpers.ParseArtifactName(name);
-            string? packageId = u.Item1;
-            string? namePart = u.Item2;
-            string? version = u.Item3;
+            var (packageId, namePart, version, _, _, _, _) = RegexHelpers.ParseArtifactName(name);
 
             // Returns (null, null) unless both the id and name parts are present; version may
             // still be null.
@@ -160,8 +156,7 @@ namespace Telbezo.Deploy.Nuget
 
             try
             {
-                var resource = await repository.GetResourceAsync<FindPackageByIdResource>();
-                return resource;
+                return await repository.GetResourceAsync<FindPackageByIdResource>();
             }
             catch (Exception ex)
             {

@@ -25,9 +25,7 @@ public class TraefikRoutingBuilder
 
 	public async Task<OneOf<bool, ErrorResponse>> IsDelayedShutdown(string productName)
 	{
-		OneOf<Product, ErrorResponse> productOrError;
-		OneOf<Product, ErrorResponse> oneOf2 = await configurationManager.GetProduct(productName);
-		productOrError = oneOf2;
+		OneOf<Product, ErrorResponse> productOrError = await configurationManager.GetProduct(productName);
 		if (productOrError.IsT1)
 		{
 			return (OneOf<bool, ErrorResponse>)productOrError.AsT1;
@@ -61,11 +59,10 @@ public class TraefikRoutingBuilder
 			{
 				continue;
 			}
-			if (!rules.TryGetValue(productUrls.Key, out (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] value))
+			if (!rules.TryGetValue(productUrls.Key, out (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] productRules))
 			{
 				continue;
 			}
-			(string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[] productRules = value;
 			for (int index = 0; index < productRules.Length; index++)
 			{
 				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) rule = productRules[index];
@@ -73,9 +70,7 @@ public class TraefikRoutingBuilder
 				// up with no servers.
 				TraefikRoutingConfigEndpoint[] servers = (from x in productUrls.Value.Where(((TraefikRoutingType Type, string Url) x) => x.Type == rule.Type)
 					select new TraefikRoutingConfigEndpoint(string.Empty, x.Url, 0)).ToArray();
-				TraefikRoutingType type = rule.Type;
-				TraefikRoutingConfigEntry entry = new TraefikRoutingConfigEntry(type, $"{productUrls.Key}-{i++}", rule.Host, servers, "", null);
-				result.Add(entry);
+				result.Add(new TraefikRoutingConfigEntry(rule.Type, $"{productUrls.Key}-{i++}", rule.Host, servers, "", null));
 			}
 		}
 		return result.ToArray();
@@ -157,8 +152,7 @@ public class TraefikRoutingBuilder
 
 	private async Task<string> ReplaceFunctionsWithValues(string clientName, string labels)
 	{
-		IEnumerable<(string, string, string)> enumerable = FunctionHelper.ExtractFunctions(labels);
-		foreach (var (name, parameter, matchValue) in enumerable)
+		foreach (var (name, parameter, matchValue) in FunctionHelper.ExtractFunctions(labels))
 		{
 			log?.LogInformation("PreparePipeline {func}", name);
 			if (name == "traefik_add_all_hosts_rule")

@@ -51,9 +51,7 @@ public class JsonTransformer
             {
                 _logger.LogDebug("Evaluating value of {key}", key);
 
-                var @new = variablesDictionary.Evaluate(value);
-
-                json = JsonEditor.ReplaceValue(json, key, @new);
+                json = JsonEditor.ReplaceValue(json, key, variablesDictionary.Evaluate(value));
             }
             else
             {

@@ -42,11 +42,9 @@ public partial class JsonVariableReader
     {
         var root = JToken.Parse(json);
 
-        var result =
+        return
             Read(root)
                 .ToArray();
-
-        return result;
     }
 
     private static IEnumerable<KeyValuePair<string, string>> Read(JToken token)

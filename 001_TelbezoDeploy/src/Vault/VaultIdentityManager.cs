@@ -622,8 +622,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             return new ErrorResponse(content);
         }
 
-        var content1 = await response.Content.ReadAsStringAsync();
-        return content1;
+        return await response.Content.ReadAsStringAsync();
     }
 
     public async Task<OneOf<string, ErrorResponse>> GetCainCertificate()
@@ -635,8 +634,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             return new ErrorResponse(content);
         }
 
-        var content1 = await response.Content.ReadAsStringAsync();
-        return content1;
+        return await response.Content.ReadAsStringAsync();
     }
 
     public async Task<OneOf<X509Certificate2[], ErrorResponse>> GetCertificates(string clientName)
