@@ -40,7 +40,7 @@ public class AuthenticationInterceptor : Interceptor
         {
             // Shared by both wrappers: whichever side detects a mismatch sends a DisconnectRequest
             // on the unwrapped response stream, bypassing the name check.
-            EventHandler disconnectionRequestSender = (object? sender, EventArgs args) => respStream.WriteAsync(new RemoteMessage
+            EventHandler disconnectionRequestSender = (sender, args) => respStream.WriteAsync(new RemoteMessage
             {
                 DisconnectRequest = new DisconnectRequest(),
             });

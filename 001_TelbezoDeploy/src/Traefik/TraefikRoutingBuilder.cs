@@ -28,11 +28,11 @@ public class TraefikRoutingBuilder
 		OneOf<Product, ErrorResponse> productOrError = await configurationManager.GetProduct(productName);
 		if (productOrError.IsT1)
 		{
-			return (OneOf<bool, ErrorResponse>)productOrError.AsT1;
+			return productOrError.AsT1;
 		}
 		// A product counts as delayed shutdown when at least one of its routing rules has a
 		// non-empty path prefix. This is the same condition that makes Build give weight 1.
-		return OneOf<bool, ErrorResponse>.FromT0(GetTraefikRuleFromLabels(productOrError.AsT0.Labels).Where(((string Rule, TraefikRoutingType Type, string Host, string PathPrefix) x) => !string.IsNullOrEmpty(x.PathPrefix)).Any());
+		return OneOf<bool, ErrorResponse>.FromT0(GetTraefikRuleFromLabels(productOrError.AsT0.Labels).Where(x => !string.IsNullOrEmpty(x.PathPrefix)).Any());
 	}
 
 	private async Task<TraefikRoutingConfigEntry[]> GetServiceUrlsFromLabels(string clientName, IEnumerable<Product> products, Dictionary<string, (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[]> rules)
@@ -47,7 +47,7 @@ public class TraefikRoutingBuilder
 				select (x.Name, x.Type, x.Url)).ToArray();
 			if (urls.Length != 0)
 			{
-				serviceUrls.Add(product.Name, urls.Select(((string Name, TraefikRoutingType Type, string Url) x) => (x.Type, x.Url)).ToArray());
+				serviceUrls.Add(product.Name, urls.Select(x => (x.Type, x.Url)).ToArray());
 			}
 		}
 		// The counter runs across all products and rules, so entry names stay unique even if
@@ -68,7 +68,7 @@ public class TraefikRoutingBuilder
 				(string Rule, TraefikRoutingType Type, string Host, string PathPrefix) rule = productRules[index];
 				// Only service URLs whose type matches the rule's type are kept. The entry can end
 				// up with no servers.
-				TraefikRoutingConfigEndpoint[] servers = (from x in productUrls.Value.Where(((TraefikRoutingType Type, string Url) x) => x.Type == rule.Type)
+				TraefikRoutingConfigEndpoint[] servers = (from x in productUrls.Value.Where(x => x.Type == rule.Type)
 					select new TraefikRoutingConfigEndpoint(string.Empty, x.Url, 0)).ToArray();
 				result.Add(new TraefikRoutingConfigEntry(rule.Type, $"{productUrls.Key}-{i++}", rule.Host, servers, "", null));
 			}
@@ -80,18 +80,18 @@ public class TraefikRoutingBuilder
 	{
 		// Only running products are fetched, once per distinct name. Any fetch error ends the
 		// whole build with the first error found.
-		var getProductsTasks = (from x in spi.Entries.Where((Messages.ProductInfo x) => x.State == ServiceState.Running).Select((Messages.ProductInfo x) => x.Name).Distinct()
+		var getProductsTasks = (from x in spi.Entries.Where(x => x.State == ServiceState.Running).Select(x => x.Name).Distinct()
 			select configurationManager.GetProduct(x)).ToArray();
 		await Task.WhenAll(getProductsTasks);
-		Task<OneOf<Product, ErrorResponse>> failed = getProductsTasks.Where((Task<OneOf<Product, ErrorResponse>> x) => x.Result.IsT1).FirstOrDefault();
+		Task<OneOf<Product, ErrorResponse>> failed = getProductsTasks.Where(x => x.Result.IsT1).FirstOrDefault();
 		if (failed != null)
 		{
-			return (OneOf<TraefikRoutingConfigEntry[], ErrorResponse>)failed.Result.AsT1;
+			return failed.Result.AsT1;
 		}
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string Host, string PathPrefix)[]> rules = new Dictionary<string, (string, TraefikRoutingType, string, string)[]>();
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string[] Prefixes)[]> middlewaresStrip = new Dictionary<string, (string, TraefikRoutingType, string[])[]>();
 		Dictionary<string, (string Rule, TraefikRoutingType Type, string Regex, string Replacement)[]> middlewaresReplace = new Dictionary<string, (string, TraefikRoutingType, string, string)[]>();
-		List<Product> runningProducts = getProductsTasks.Select((Task<OneOf<Product, ErrorResponse>> x) => x.Result.AsT0).ToList();
+		List<Product> runningProducts = getProductsTasks.Select(x => x.Result.AsT0).ToList();
 		foreach (Product product in runningProducts)
 		{
 			string labels = await ReplaceVariablesWithValues(spi.ClientName, product.Name, product.Labels);
@@ -114,9 +114,9 @@ public class TraefikRoutingBuilder
 		List<TraefikRoutingConfigEntry> entries = new List<TraefikRoutingConfigEntry>();
 		// The same running filter is applied again. Products whose rules failed to load are
 		// excluded by the ContainsKey check.
-		IEnumerable<Messages.ProductInfo> products = spi.Entries.OrderBy((Messages.ProductInfo x) => x.Name).ThenByDescending((Messages.ProductInfo x) => x.Version).Where((Messages.ProductInfo x) => x.State == ServiceState.Running)
-			.Where((Messages.ProductInfo x) => rules.ContainsKey(x.Name));
-		foreach (IGrouping<string, Messages.ProductInfo> versions in products.GroupBy((Messages.ProductInfo x) => x.Name))
+		IEnumerable<Messages.ProductInfo> products = spi.Entries.OrderBy(x => x.Name).ThenByDescending(x => x.Version).Where(x => x.State == ServiceState.Running)
+			.Where(x => rules.ContainsKey(x.Name));
+		foreach (IGrouping<string, Messages.ProductInfo> versions in products.GroupBy(x => x.Name))
 		{
 			// Entries are sorted by name, then version descending, so Last() in each group is the
 			// lowest version; its endpoint count and version drive the loop and weights.
@@ -128,7 +128,7 @@ public class TraefikRoutingBuilder
 				{
 					continue;
 				}
-				TraefikRoutingConfigEndpoint[] endpoints = versions.SelectMany((Messages.ProductInfo x) => from endpoint in x.Endpoints
+				TraefikRoutingConfigEndpoint[] endpoints = versions.SelectMany(x => from endpoint in x.Endpoints
 					select new TraefikRoutingConfigEndpoint(x.Version, endpoint, (string.IsNullOrEmpty(rule.PathPrefix) || x.Version != lowest.Version) ? 0 : 1)).ToArray();
 				// The name has the form "<product>-<index>[-<rule>]". Build drops empty parts, so
 				// an empty rule gives "<product>-<index>".
@@ -189,14 +189,14 @@ public class TraefikRoutingBuilder
 	internal static string TraefikAddAllHostsRule(Client client, string parameter)
 	{
 		string[] hosts = (from x in client.IpSans.Split(',').Union(client.AltNames.Split(',')).Union(client.TdAppDomainName.Split(','))
-				.Select((string x) => x.Trim())
-				.Where((string x) => !string.IsNullOrEmpty(x))
+				.Select(x => x.Trim())
+				.Where(x => !string.IsNullOrEmpty(x))
 				.Distinct()
-			select x).OrderBy((string x) => x).ToArray();
+			select x).OrderBy(x => x).ToArray();
 		List<string> parts = new List<string>();
 		if (hosts.Length != 0)
 		{
-			parts.Add("(" + string.Join(" || ", hosts.Select((string x) => "Host(`" + x + "`)")) + ")");
+			parts.Add("(" + string.Join(" || ", hosts.Select(x => "Host(`" + x + "`)")) + ")");
 		}
 		if (!string.IsNullOrEmpty(parameter))
 		{
@@ -248,8 +248,8 @@ public class TraefikRoutingBuilder
 		foreach (var group in groups)
 		{
 			TraefikRoutingType type = ("http".Equals(group.Key.Type, StringComparison.OrdinalIgnoreCase) ? TraefikRoutingType.Http : TraefikRoutingType.Tcp);
-			string regex = group.Where(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config.ContainsKey("regex")).Select(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config["regex"]).FirstOrDefault();
-			string replacement = group.Where(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config.ContainsKey("replacement")).Select(((string Name, string Type, string Middleware, Dictionary<string, string> Config) x) => x.Config["replacement"]).FirstOrDefault();
+			string regex = group.Where(x => x.Config.ContainsKey("regex")).Select(x => x.Config["regex"]).FirstOrDefault();
+			string replacement = group.Where(x => x.Config.ContainsKey("replacement")).Select(x => x.Config["replacement"]).FirstOrDefault();
 			if (!string.IsNullOrEmpty(regex) && !string.IsNullOrEmpty(replacement))
 			{
 				yield return (group.Key.Name, type, regex, replacement);
@@ -266,6 +266,6 @@ public class TraefikRoutingBuilder
 	internal static string Build(params string[] parts)
 	{
 		// Empty and null parts are skipped, so no doubled or trailing dashes appear.
-		return string.Join("-", parts.Where((string x) => !string.IsNullOrEmpty(x)));
+		return string.Join("-", parts.Where(x => !string.IsNullOrEmpty(x)));
 	}
 }
