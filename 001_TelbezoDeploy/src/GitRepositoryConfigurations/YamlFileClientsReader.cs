@@ -40,11 +40,11 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         {
             var yaml = new DeserializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
 
-            C0 data;
+            ClientsDocument data;
             try
             { 
                 // Malformed YAML is logged and gives an empty array rather than an exception.
-                data = yaml.Deserialize<C0>(yml);
+                data = yaml.Deserialize<ClientsDocument>(yml);
             }
             catch (Exception e)
             {
@@ -63,15 +63,15 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         /// <summary>
         /// Root shape of the clients YAML: a single clients list.
         /// </summary>
-        internal class C0
+        internal class ClientsDocument
         {
-            public C[] Clients { get; set; } = Array.Empty<C>();
+            public ClientEntry[] Clients { get; set; } = Array.Empty<ClientEntry>();
         }
 
         /// <summary>
         /// One client entry. Missing keys keep their empty defaults.
         /// </summary>
-        internal class C
+        internal class ClientEntry
         {
             public string Name { get; set; } = string.Empty;
             public string Id { get; set; } = string.Empty;

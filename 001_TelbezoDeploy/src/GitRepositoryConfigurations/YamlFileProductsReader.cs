@@ -39,10 +39,10 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         {
             var yaml = new DeserializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
 
-            P0 data;
+            ProductsDocument data;
             try
             {
-                data = yaml.Deserialize<P0>(yml);
+                data = yaml.Deserialize<ProductsDocument>(yml);
             }
             catch (Exception e)
             {
@@ -64,7 +64,7 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         /// <summary>
         /// One product entry. Every field defaults to an empty string.
         /// </summary>
-        internal class P
+        internal class ProductEntry
         {
             public string Name { get; set; } = string.Empty;
             public string VersionInfo { get; set; } = string.Empty;
@@ -83,9 +83,9 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         /// <summary>
         /// Root shape of the products YAML.
         /// </summary>
-        internal class P0
+        internal class ProductsDocument
         {
-            public P[] Products { get; set; } = Array.Empty<P>();
+            public ProductEntry[] Products { get; set; } = Array.Empty<ProductEntry>();
         }
     }
 }

@@ -48,10 +48,10 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
 
             var yaml = new DeserializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
 
-            V0 data;
+            VariablesDocument data;
             try
             {
-                data = yaml.Deserialize<V0>(yml);
+                data = yaml.Deserialize<VariablesDocument>(yml);
             }
             catch (Exception e)
             {
@@ -104,20 +104,20 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         /// <summary>
         /// Root shape of the variables YAML: shared defaults plus a list of entries.
         /// </summary>
-        internal class V0
+        internal class VariablesDocument
         {
             public string Product { get; set; } = string.Empty;
             public string Client { get; set; } = string.Empty;
             public string Target { get; set; } = string.Empty;
             public string Group { get; set; } = string.Empty;
             public string Canary { get; set; } = string.Empty;
-            public V[] Variables { get; set; } = Array.Empty<V>();
+            public VariableEntry[] Variables { get; set; } = Array.Empty<VariableEntry>();
         }
 
         /// <summary>
-        /// One variable entry. Empty fields inherit from V0.
+        /// One variable entry. Empty fields inherit from VariablesDocument.
         /// </summary>
-        internal class V
+        internal class VariableEntry
         {
             public string Product { get; set; } = string.Empty;
             public string Client { get; set; } = string.Empty;
