@@ -49,26 +49,26 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         }
 
         var jsonResponse = await response.Content.ReadAsStringAsync();
-        var obj = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
+        var tokenInfo = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
             new { data = new { entity_id = "" } });
         
-        var entityId = obj?.data.entity_id ?? string.Empty;
+        var entityId = tokenInfo?.data.entity_id ?? string.Empty;
         if (string.IsNullOrEmpty(entityId))
         {
             return new ErrorResponse("token has no entityId");
         }
         
-        var response1 = await _httpClient.GetAsync($"v1/identity/entity/id/{entityId}");
-        if (response1.StatusCode != HttpStatusCode.OK)
+        var entityResponse = await _httpClient.GetAsync($"v1/identity/entity/id/{entityId}");
+        if (entityResponse.StatusCode != HttpStatusCode.OK)
         {
-            var content = await response1.Content.ReadAsStringAsync();
+            var content = await entityResponse.Content.ReadAsStringAsync();
             return new ErrorResponse(content);
         }
-        var jsonResponse1 = await response1.Content.ReadAsStringAsync();
-        var obj1 = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse1,
+        var entityJson = await entityResponse.Content.ReadAsStringAsync();
+        var entity = JsonSerializerExtensions.DeserializeAnonymousType(entityJson,
             new { data = new { name = "", metadata = new Dictionary<string, string>() } });
         
-        var clientName = obj1?.data?.name ?? string.Empty;
+        var clientName = entity?.data?.name ?? string.Empty;
         return !string.IsNullOrEmpty(clientName) ? clientName : new ErrorResponse("Empty Clientname");
     }
     /// <summary>
@@ -104,7 +104,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         
         // Every existing secret id for the role is destroyed before a new one is created. After
         // this call only the newly returned secret can log in.
-        var secret = await GetSecredId(roleName);
+        var secret = await GetSecretId(roleName);
         if (secret.IsError())
         {
             return secret.AsT1;
@@ -136,18 +136,18 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             role_id = roleId.AsT0,
             secret_id = secret.AsT0.Item1
         });
-        var response1 = await _httpClient.PostAsync($"v1/auth/approle/login", new StringContent(data));   
-        if (!response1.IsSuccessStatusCode)
+        var loginResponse = await _httpClient.PostAsync($"v1/auth/approle/login", new StringContent(data));   
+        if (!loginResponse.IsSuccessStatusCode)
         {
-            var content = await response1.Content.ReadAsStringAsync();
+            var content = await loginResponse.Content.ReadAsStringAsync();
             return new ErrorResponse(content);
         }
-        var jsonResponse = await response1.Content.ReadAsStringAsync();
-        var obj = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
+        var jsonResponse = await loginResponse.Content.ReadAsStringAsync();
+        var login = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
             new { auth = new { client_token = "" } });
         
-        var assumedClientName = obj?.auth.client_token ??  string.Empty;
-        return !string.IsNullOrEmpty(assumedClientName) ? assumedClientName : new ErrorResponse("Empty Token");
+        var clientToken = login?.auth.client_token ??  string.Empty;
+        return !string.IsNullOrEmpty(clientToken) ? clientToken : new ErrorResponse("Empty Token");
     }
     /// <summary>
     /// Makes sure the role exists and that its alias points to clientId. The alias is created only
@@ -263,21 +263,21 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         }
 
         var jsonResponse = await response.Content.ReadAsStringAsync();
-        var obj = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
+        var role = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
             new { data = new { role_id = "" } });
-        var roleId = obj?.data.role_id ?? string.Empty;
+        var roleId = role?.data.role_id ?? string.Empty;
         return !string.IsNullOrEmpty(roleId) ? roleId : new ErrorResponse("Empty RoleId");
     }
 
-    private async Task<OneOf<(string, string), ErrorResponse>> GetSecredId(string roleName)
+    private async Task<OneOf<(string, string), ErrorResponse>> GetSecretId(string roleName)
     {
         var existing = await _httpClient.GetAsync($"v1/auth/approle/role/" + roleName + "/secret-id?list=true");
         if (existing.StatusCode == HttpStatusCode.OK)
         {
             var jsonResponse = await existing.Content.ReadAsStringAsync();
-            var obj = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
+            var secretIds = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
                 new { data = new { keys = Array.Empty<string>() } });
-            var accessors = obj?.data.keys ?? Array.Empty<string>();
+            var accessors = secretIds?.data.keys ?? Array.Empty<string>();
             // The null-coalescing above already gives an empty array, so no keys means nothing is
             // destroyed.
             if (accessors != null)
@@ -301,10 +301,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             var content = await response.Content.ReadAsStringAsync();
             return new ErrorResponse(content);
         }
-        var jsonResponse2 = await response.Content.ReadAsStringAsync();
-        var obj2 = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse2,
+        var createdJson = await response.Content.ReadAsStringAsync();
+        var created = JsonSerializerExtensions.DeserializeAnonymousType(createdJson,
             new { data = new { secret_id = "", secret_id_accessor = "" } });
-        var secret = obj2?.data;
+        var secret = created?.data;
         // Only the secret id is required; the accessor may be empty in the returned pair.
         if (string.IsNullOrEmpty(secret?.secret_id))
         {
@@ -406,10 +406,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         // before a quote turns the key into "approle", so it matches the anonymous type's property
         // name.
         var jsonAuthResponse = (await authResponse.Content.ReadAsStringAsync()).Replace("/\"", "\"");
-        var obj1 = JsonSerializerExtensions.DeserializeAnonymousType(jsonAuthResponse,
+        var auth = JsonSerializerExtensions.DeserializeAnonymousType(jsonAuthResponse,
             new { approle = new { accessor = "" } });
         
-        var mountAccessor = obj1?.approle.accessor ?? string.Empty;
+        var mountAccessor = auth?.approle.accessor ?? string.Empty;
         return !string.IsNullOrEmpty(mountAccessor) ? mountAccessor : new ErrorResponse("empty mount_accessor");
     }
 
@@ -427,19 +427,19 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
             alias_mount_accessor = mountAccessor.AsT0
         });
 
-        var response1 = await _httpClient.PostAsync("v1/identity/lookup/entity", new StringContent(content));
+        var response = await _httpClient.PostAsync("v1/identity/lookup/entity", new StringContent(content));
         // The lookup answers 204 when no entity has this alias. Callers treat that as "not found
         // yet" rather than as a transport error.
-        if (response1.StatusCode == HttpStatusCode.NoContent)
+        if (response.StatusCode == HttpStatusCode.NoContent)
         {
             return new ErrorResponse("empty");
         }
-        if (!response1.IsSuccessStatusCode)
+        if (!response.IsSuccessStatusCode)
         {
-            var content1 = await response1.Content.ReadAsStringAsync();
-            return new ErrorResponse(content1);
+            var responseContent = await response.Content.ReadAsStringAsync();
+            return new ErrorResponse(responseContent);
         }
-        var jsonResponse = await response1.Content.ReadAsStringAsync();
+        var jsonResponse = await response.Content.ReadAsStringAsync();
         var entityIdByRoleAlias = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
             new { data = new { id = "" } });
         return !string.IsNullOrEmpty(entityIdByRoleAlias?.data.id)
@@ -588,10 +588,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         }
 
         var jsonResponse = await response.Content.ReadAsStringAsync();
-        var obj = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
+        var issued = JsonSerializerExtensions.DeserializeAnonymousType(jsonResponse,
             new { data = new { certificate = "", issuing_ca = "", private_key = "", serial_number = "" } });
 
-        var certContent = obj?.data;
+        var certContent = issued?.data;
         if (string.IsNullOrEmpty(certContent?.certificate))
         {
             return new ErrorResponse("Cert is empty!");
@@ -599,10 +599,10 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
 
         // Confirms that the newly issued serial can be read back from the PKI store before the
         // certificate is returned.
-        var response1 = await SetClientCertificate(client.AsT0.Name, certContent?.serial_number ?? string.Empty);
-        if (!response1.IsSuccess())
+        var stored = await SetClientCertificate(client.AsT0.Name, certContent?.serial_number ?? string.Empty);
+        if (!stored.IsSuccess())
         {
-            return response1.AsT1;
+            return stored.AsT1;
         }
 
         // Same cache refresh as after signing; the issued certificate must be visible on the next
@@ -640,14 +640,14 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
     public async Task<OneOf<X509Certificate2[], ErrorResponse>> GetCertificates(string clientName)
     {
         // An empty cache result is returned as an empty array, not as an error.
-        var lst = await vaultCertificatesCache.GetCerts(_httpClient, clientName);
-        if (lst.Length == 0)
+        var certs = await vaultCertificatesCache.GetCerts(_httpClient, clientName);
+        if (certs.Length == 0)
         {
             _logger.LogWarning("No certificates found");
             return OneOf<X509Certificate2[], ErrorResponse>.FromT0(Array.Empty<X509Certificate2>());
         }
 
-        return OneOf<X509Certificate2[], ErrorResponse>.FromT0(lst);
+        return OneOf<X509Certificate2[], ErrorResponse>.FromT0(certs);
     }
 
     public  async Task<OneOf<bool, ErrorResponse>> TidyCerts()
