@@ -14,7 +14,7 @@ public interface IDeployIdentityManager : IDisposable
 
     Task<OneOf<string, ErrorResponse>> GetCACertificate();
 
-    Task<OneOf<string, ErrorResponse>> GetCainCertificate();
+    Task<OneOf<string, ErrorResponse>> GetCaChainCertificate();
 
     Task<OneOf<X509Certificate2[], ErrorResponse>> GetCertificates(string clientName);
 

@@ -77,9 +77,9 @@ public class Program
     {
         // A non-empty LettuceEncrypt email switches HTTPS to automatic certificates; the
         // Hosting:Cert file is then never read, even when it is set.
-        var useLetuceEncrypt = !String.IsNullOrEmpty(configuration.GetValue<string>("LettuceEncrypt:EmailAddress"));
+        var useLettuceEncrypt = !String.IsNullOrEmpty(configuration.GetValue<string>("LettuceEncrypt:EmailAddress"));
         X509Certificate2 cert = null;
-        if (!useLetuceEncrypt)
+        if (!useLettuceEncrypt)
         {
             var hostingOpts = configuration.GetSection("Hosting");
             var certPath = hostingOpts.GetValue<string>("Cert");
@@ -123,7 +123,7 @@ public class Program
 
                 webBuilder.ConfigureKestrel(serverOptions =>
                 {
-                    if (useLetuceEncrypt)
+                    if (useLettuceEncrypt)
                     {
                         Serilog.Log.Logger.Debug("useLetuceEncrypt");
                         // ApplicationServices is captured here, when Kestrel is being configured,

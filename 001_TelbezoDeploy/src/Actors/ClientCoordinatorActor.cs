@@ -659,7 +659,7 @@ public class ClientCoordinatorActor : IActor
         }
 
         using var cert = signed.AsT0;
-        var chain = await identityManager.GetCainCertificate();
+        var chain = await identityManager.GetCaChainCertificate();
         return new SignCertificateResponse
         {
             ClientName = clientName,

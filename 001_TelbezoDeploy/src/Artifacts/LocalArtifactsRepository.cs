@@ -17,7 +17,7 @@ public class LocalArtifactsRepository : IArtifactsRepository
     /// <summary>
     /// MinValue makes the first write always run a cleanup.
     /// </summary>
-    private DateTime _lastClenup = DateTime.MinValue;
+    private DateTime _lastCleanup = DateTime.MinValue;
 
     public LocalArtifactsRepository(string packagePath, ILogger<LocalArtifactsRepository> logger)
     {
@@ -56,9 +56,9 @@ public class LocalArtifactsRepository : IArtifactsRepository
             await file.DisposeAsync();
 
             // Cleanup runs only after a write and only if the last one was over sixty minutes ago.
-            if (DateTime.Now.Subtract(_lastClenup).TotalMinutes > 60)
+            if (DateTime.Now.Subtract(_lastCleanup).TotalMinutes > 60)
             {
-                _lastClenup = DateTime.Now;
+                _lastCleanup = DateTime.Now;
                 await Task.Run(RemoveOldPackages);
             }
         }

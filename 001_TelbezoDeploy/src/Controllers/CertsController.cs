@@ -34,7 +34,7 @@ public class CertsController : ControllerBase
     public async Task<string> GetCain()
     {
         using var vaultIdentityManager = _vaultIdentityManagerFactory.Invoke();
-        var result = await vaultIdentityManager.GetCainCertificate();
+        var result = await vaultIdentityManager.GetCaChainCertificate();
 
         if (result.IsT1)
         {

@@ -5,17 +5,17 @@ namespace Telbezo.Deploy.Messages;
 public sealed partial class PrepareArtifactResponse
 {
     /// <summary>
-    /// Sets all four fields in one call; the dipeline argument is stored in Pipeline.
+    /// Sets all four fields in one call.
     /// </summary>
     public PrepareArtifactResponse(
         string clientName,
         string artifactName,
-        string dipeline,
+        string pipeline,
         string downloadUrl)
     {
         ClientName = clientName;
         ArtifactName = artifactName;
-        Pipeline = dipeline;
+        Pipeline = pipeline;
         DownloadUrl = downloadUrl;
     }
 }

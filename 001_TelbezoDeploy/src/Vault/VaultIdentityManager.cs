@@ -625,7 +625,7 @@ public class VaultIdentityManager : VaultManagerBase, IDeployIdentityManager
         return await response.Content.ReadAsStringAsync();
     }
 
-    public async Task<OneOf<string, ErrorResponse>> GetCainCertificate()
+    public async Task<OneOf<string, ErrorResponse>> GetCaChainCertificate()
     {
         var response = await _httpClient.GetAsync($"v1/pki/ca_chain");
         if (!response.IsSuccessStatusCode)
