@@ -35,7 +35,7 @@ public record Product(string Name, string VersionsInfo = "", string Source = "",
 
     public string GetArtifactName(string versionIdentifier)
     {
-        var (customerName, projectName, rcVersionName, _, _, productNameOverride, fileExt) = RegexHelpers.ParseArtifactName(Name);
+        var (customerName, projectName, rcVersionName, _, _, canary, fileExt) = RegexHelpers.ParseArtifactName(Name);
 
         rcVersionName = string.IsNullOrEmpty(rcVersionName) ? GetVersion(versionIdentifier) : rcVersionName;
         fileExt = string.IsNullOrEmpty(fileExt) ? ArtifactType == "exe" ? "exe" : "nupkg" : fileExt;
@@ -46,7 +46,7 @@ public record Product(string Name, string VersionsInfo = "", string Source = "",
             rcVersionName,
             string.Empty,
             string.Empty,
-            productNameOverride,
+            canary,
             fileExt);
         
         return artifactName;
@@ -78,10 +78,10 @@ public record Product(string Name, string VersionsInfo = "", string Source = "",
         var targetEnv = identifier;
         if (string.IsNullOrEmpty(targetEnv))
         {
-            var rcVersionName = RegexHelpers.ParseArtifactName(Name).Item6;
-            if (!string.IsNullOrEmpty(rcVersionName))
+            var canary = RegexHelpers.ParseArtifactName(Name).canary;
+            if (!string.IsNullOrEmpty(canary))
             {
-                targetEnv = rcVersionName;
+                targetEnv = canary;
             }
         }
 

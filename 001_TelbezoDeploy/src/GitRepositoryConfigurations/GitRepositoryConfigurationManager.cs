@@ -275,13 +275,13 @@ public class GitRepositoryConfigurationManager
             {
                 // Text from the first "__" on is ignored when matching, e.g. "acme__extra" matches
                 // "acme".
-                var nx = piece.Contains("__") ? piece.Substring(0, piece.IndexOf("__")) : piece;
+                var pieceName = piece.Contains("__") ? piece.Substring(0, piece.IndexOf("__")) : piece;
                 // Each piece fills the first empty slot it matches, checked in this order: full
                 // product name, short product name, client, variables group, target, canary. Once
                 // a slot is filled, later pieces cannot change it.
                 if (string.IsNullOrEmpty(product))
                 {
-                    product = _products.Select(x => x.Name).Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    product = _products.Select(x => x.Name).Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(product))
                     {
                         if (string.IsNullOrEmpty(target) || string.IsNullOrEmpty(canary))
@@ -300,7 +300,7 @@ public class GitRepositoryConfigurationManager
 
                 if (string.IsNullOrEmpty(product))
                 {
-                    product = _products.Select(x => x.Name.ParseArtifactName().productName).Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    product = _products.Select(x => x.Name.ParseArtifactName().productName).Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(product))
                     {
                         continue;
@@ -309,7 +309,7 @@ public class GitRepositoryConfigurationManager
 
                 if (string.IsNullOrEmpty(clientName))
                 {
-                    clientName = _clients.Select(x => x.Name).Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    clientName = _clients.Select(x => x.Name).Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(clientName))
                     {
                         continue;
@@ -318,7 +318,7 @@ public class GitRepositoryConfigurationManager
 
                 if (string.IsNullOrEmpty(group))
                 {
-                    group = variableGroups.Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    group = variableGroups.Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(group))
                     {
                         continue;
@@ -327,7 +327,7 @@ public class GitRepositoryConfigurationManager
 
                 if (string.IsNullOrEmpty(target))
                 {
-                    target = targets.Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    target = targets.Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(target))
                     {
                         continue;
@@ -336,7 +336,7 @@ public class GitRepositoryConfigurationManager
 
                 if (string.IsNullOrEmpty(canary))
                 {
-                    canary = canaries.Where(x => x.Equals(nx, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
+                    canary = canaries.Where(x => x.Equals(pieceName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault() ?? String.Empty;
                     if (!string.IsNullOrEmpty(canary))
                     {
                         continue;

@@ -38,9 +38,9 @@ public class TraefikSticky
 
 	public static TraefikSticky ForCookie(string name)
 	{
-		TraefikSticky obj = new TraefikSticky();
-		obj.Cookie.Name = name;
-		return obj;
+		TraefikSticky sticky = new TraefikSticky();
+		sticky.Cookie.Name = name;
+		return sticky;
 	}
 }
 
