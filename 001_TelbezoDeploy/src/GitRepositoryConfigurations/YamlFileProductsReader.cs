@@ -39,10 +39,10 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         {
             var yaml = new DeserializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
 
-            P0 data;
+            ProductsDocument data;
             try
             {
-                data = yaml.Deserialize<P0>(yml);
+                data = yaml.Deserialize<ProductsDocument>(yml);
             }
             catch (Exception e)
             {
@@ -56,17 +56,15 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
             // MaxMemory is kept as text in YAML. Empty or non-integer values such as "2g" become
             // 0, and "512" becomes 512. The YAML key is versionInfo, which maps to the Product's
             // versions info.
-            var result = data.Products.OrderBy(x => x.Name).Select(x => new Product(x.Name, x.VersionInfo, x.Source, x.Pipeline, x.Labels, x.ScriptBeforeCert,
+            return data.Products.OrderBy(x => x.Name).Select(x => new Product(x.Name, x.VersionInfo, x.Source, x.Pipeline, x.Labels, x.ScriptBeforeCert,
                x.CopyCertTo, x.CopyKeyTo, x.ScriptAfterCert, x.RemovePipeline, x.ArtifactType, !string.IsNullOrEmpty(x.MaxMemory) && int.TryParse(x.MaxMemory, out var maxm) ? maxm : 0))
                 .ToArray();
-
-            return result;
         }
 
         /// <summary>
         /// One product entry. Every field defaults to an empty string.
         /// </summary>
-        internal class P
+        internal class ProductEntry
         {
             public string Name { get; set; } = string.Empty;
             public string VersionInfo { get; set; } = string.Empty;
@@ -85,9 +83,9 @@ namespace Telbezo.Deploy.GitRepositoryConfigurations
         /// <summary>
         /// Root shape of the products YAML.
         /// </summary>
-        internal class P0
+        internal class ProductsDocument
         {
-            public P[] Products { get; set; } = Array.Empty<P>();
+            public ProductEntry[] Products { get; set; } = Array.Empty<ProductEntry>();
         }
     }
 }
