@@ -491,7 +491,7 @@ public class ClientDeploySystem
         // ClientName is read per message, so log lines carry the name current at that time.
         Func<Receiver, Receiver> captureMiddleware = (next) => async (context, envelope) =>
         {
-            using (LogContext.PushProperty("clientname", ClientName))
+            using (LogContext.PushProperty(Constants.LogContextClientName, ClientName))
                 await next(context, envelope);
         };
         // Only the worker has this sender middleware. Its outgoing messages carry the client name

@@ -207,7 +207,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     // The deployer gets five minutes to answer. On timeout or failure the task
                     // faults, the started entry is still removed, and no follow-up RunDeploy is
                     // sent. The completion runs on the actor's own thread, between other messages.
-                    context.ReenterAfter(context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), TimeSpan.FromMinutes(5)), x =>
+                    context.ReenterAfter(context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), Constants.ActorTimeServer_5Mins), x =>
                     {
                         // On a first setup run the process exits once the single deploy has
                         // completed, whether or not it succeeded, and the started entry is left in
@@ -248,7 +248,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     _currentDeployArtifactStarted.Add(startedEntry2);
                     // The original message object is forwarded unchanged to the deployer, which
                     // must handle all three command types.
-                    Task<DeployDone> t = context.RequestAsync<DeployDone>(_config.DeployerActor, context.Message, TimeSpan.FromMinutes(5));
+                    Task<DeployDone> t = context.RequestAsync<DeployDone>(_config.DeployerActor, context.Message, Constants.ActorTimeServer_5Mins);
 
                     context.ReenterAfter(t, x =>
                     {
