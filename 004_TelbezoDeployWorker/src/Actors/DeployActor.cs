@@ -255,7 +255,7 @@ public class DeployActor(
 
         using AsymmetricAlgorithm key = msg.KeyType.StartsWith("ec", StringComparison.OrdinalIgnoreCase)
             ? ECDsa.Create(ECCurve.NamedCurves.nistP256)
-            : (AsymmetricAlgorithm)RSA.Create(2048);
+            : RSA.Create(2048);
         var subject = new X500DistinguishedName("CN=" + msg.Cn);
         var csr = key is ECDsa ec
             ? new CertificateRequest(subject, ec, HashAlgorithmName.SHA256)

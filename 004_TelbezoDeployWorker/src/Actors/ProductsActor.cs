@@ -329,7 +329,7 @@ public class ProductsActor : IActor
         {
             return new ErrorResponse("empty result");
         }
-        return OneOf.OneOf<ProductInfo[], ErrorResponse>.FromT0(result.ToArray());
+        return result.ToArray();
     }
 
     #region GetProductInfo
@@ -402,7 +402,7 @@ public class ProductsActor : IActor
                 var endpointsItem = m.Groups["endpoints"].Value;
                 if (!string.IsNullOrEmpty(endpointsItem))
                 {
-                    endpoints = endpointsItem.Split((char)',',
+                    endpoints = endpointsItem.Split(',',
                         StringSplitOptions.RemoveEmptyEntries);
                 }
             }
