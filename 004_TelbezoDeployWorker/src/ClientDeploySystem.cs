@@ -713,8 +713,7 @@ public class ClientDeploySystem
         };
         var handler = new JwtSecurityTokenHandler();
         SecurityToken securityToken = handler.CreateToken(token);
-        var jwtToken = handler.WriteToken(securityToken);
-        return jwtToken;
+        return handler.WriteToken(securityToken);
     }
 
     private async Task<OneOf<string, ErrorResponse>> GetToken(HttpClient httpClient, X509Certificate2 cert, CancellationToken cancellationToken)
@@ -766,7 +765,7 @@ public class ClientDeploySystem
                                 new Grpc.Core.SslCredentials(),
                                 Grpc.Core.CallCredentials.FromInterceptor(authInterceptor)
                             );
-        var remoteConfig = RemoteConfig
+        return RemoteConfig
                             .BindToLocalhost(port: 0)
                             .WithProtoMessages(DeployReflection.Descriptor)
                             .WithChannelOptions(new Grpc.Net.Client.GrpcChannelOptions
@@ -776,8 +775,6 @@ public class ClientDeploySystem
                             })
                             .WithEndpointWriterMaxRetries(0)
                             .UseHttps();
-
-        return remoteConfig;
     }
     #endregion
 

@@ -23,8 +23,7 @@ public class ClientDeploySystemConfig
                 fullValue = $"https://{fullValue}";
             }
 
-            var sc = Uri.TryCreate(fullValue, UriKind.Absolute, out var s) ? s.ToString() : string.Empty;
-            _serverAddress = sc;
+            _serverAddress = Uri.TryCreate(fullValue, UriKind.Absolute, out var s) ? s.ToString() : string.Empty;
 
             // URI von GenerateTokenHandler hat am Ende einen /, hier ist er ggf. ungültig
             if (_serverAddress.EndsWith('/'))

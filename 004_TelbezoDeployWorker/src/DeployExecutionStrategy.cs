@@ -27,8 +27,7 @@ public class DeployExecutionStrategy
     public async Task<OneOf<string, ErrorResponse>> Execute(string path, Func<string, string?>? analyser, params string[] arguments)
     {
         // check deploy
-        var deployFilePath = path;
-        var deployFileName = DeployConstants.GetDeployFileName(deployFilePath);
+        var deployFileName = DeployConstants.GetDeployFileName(path);
         // Fails early when the deploy file is missing, before any process is started.
         if (File.Exists(deployFileName) == false)
         {
@@ -43,7 +42,7 @@ public class DeployExecutionStrategy
         {
             _logger.LogDebug("chmod +x");
             var config2 = new RunProcessConfig("chmod", ["+x", deployFileName]) { CancelAfter = TimeSpan.FromMinutes(5) }.WithSudo();
-            var results2 = await execStrategy.RunProcess(config2);
+            await execStrategy.RunProcess(config2);
         }
 
         var argList = arguments.ToList();
@@ -91,8 +90,7 @@ public class DeployExecutionStrategy
             return new ErrorResponse("no logContent");
         }
 
-        var error2 = analyser?.Invoke(logContent) ?? string.Empty;
-        return error2;
+        return analyser?.Invoke(logContent) ?? string.Empty;
     }
 
     /// <summary>

@@ -130,7 +130,7 @@ public class Program {
 				auth.AsT1.Dispose();
 			if(loginOneOf.IsT0 && loginOneOf.AsT0) {
 				await cds.Initialize(CancellationToken.None);
-				var downloadOneOf = await cds.Download(productName, execute, asSudo, CancellationToken.None);
+				await cds.Download(productName, execute, asSudo, CancellationToken.None);
 				break;
 			}
 		}

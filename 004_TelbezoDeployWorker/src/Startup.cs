@@ -100,8 +100,7 @@ public class Startup
 			Log.Error("no releases");
 			return Results.Ok();
 		}
-		var str = got.Data.ToStringUtf8();
-		var feed = VelopackAssetFeed.FromJson(str);
+		var feed = VelopackAssetFeed.FromJson(got.Data.ToStringUtf8());
 		if (feed == null) {
 			Log.Error("no feed");
 			return Results.Ok();

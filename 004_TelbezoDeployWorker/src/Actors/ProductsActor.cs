@@ -66,8 +66,7 @@ public class ProductsActor : IActor
                 break;
 
             case GetProductInfoByPath x:
-                var v = await GetProductInfo(x.Path);
-                context.Respond(v);
+                context.Respond(await GetProductInfo(x.Path));
                 break;
         }
     }
@@ -123,8 +122,7 @@ public class ProductsActor : IActor
             return new ErrorResponse("deployfile not found");
         }
 
-        var r = await GetServices(deployfile);
-        return r;
+        return await GetServices(deployfile);
     }
 
     #endregion Cache
@@ -153,9 +151,7 @@ public class ProductsActor : IActor
         OneOf.OneOf<ProductInfo[], ErrorResponse> result;
         if (pr.success)
         {
-            var info = pr.info;
-            var error = pr.error;
-            result = AnalyseListResult(info, error);
+            result = AnalyseListResult(pr.info, pr.error);
         }
         else
         {
@@ -188,13 +184,11 @@ public class ProductsActor : IActor
             var pr2 = await es.RunProcess(config2);
             if (pr2.success)
             {
-                var info = pr2.info;
-                _logger.LogInformation("LodCtr: {info}", info);
+                _logger.LogInformation("LodCtr: {info}", pr2.info);
             }
             else if (!pr2.success)
             {
-                var error = pr2.error;
-                _logger.LogWarning("LodCtr error: {error}", error);
+                _logger.LogWarning("LodCtr error: {error}", pr2.error);
             }
         }
 
@@ -382,9 +376,7 @@ public class ProductsActor : IActor
         var config = new RunProcessConfig(file, ["--target Status"]) { ReturnMessages = true };
 
         var es = new ExecuteStrategy(_logger);
-        var pr = await es.RunProcess(config);
-
-        var (success, info, error) = pr;
+        var (success, info, error) = await es.RunProcess(config);
         if (success && !string.IsNullOrEmpty(info))
         {
             // Carriage returns are removed so that Windows output lines match the '$' anchor in

@@ -108,8 +108,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         context.ReenterAfter(sp, () =>
                         {
                             _logger.LogInformation("IsFirstSetupRun '{clientName}': continue", _config.ClientName);
-                            var setProductsInfoCommand = new SetProductsInfoCommand { ClientName = _config.ClientName };
-                            context.Request(_config.Server, setProductsInfoCommand);
+                            context.Request(_config.Server, new SetProductsInfoCommand { ClientName = _config.ClientName });
                         });
                     }
                     else
@@ -373,8 +372,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         _ = _senderCache.Remove(id);
                         // Wrapping in ServerResponse lets the local requester tell a forwarded
                         // server reply apart from the raw message type.
-                        var respMsg = new ServerResponse<TransformSettingsResponse>(msg);
-                        context.Send(recievingClient1.Item1, respMsg);
+                        context.Send(recievingClient1.Item1, new ServerResponse<TransformSettingsResponse>(msg));
                     }
                     else
                     {
@@ -389,8 +387,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id1, out var recievingClient11))
                     {
                         _ = _senderCache.Remove(id1);
-                        var respMsg11 = new ServerResponse<GetVariablesResponse>(msg1);
-                        context.Send(recievingClient11.Item1, respMsg11);
+                        context.Send(recievingClient11.Item1, new ServerResponse<GetVariablesResponse>(msg1));
                     }
                     else
                     {
@@ -405,8 +402,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id2, out var recievingClient12))
                     {
                         _ = _senderCache.Remove(id2);
-                        var respMsg12 = new ServerResponse<GetVelopackFileResponse>(msg2);
-                        context.Send(recievingClient12.Item1, respMsg12);
+                        context.Send(recievingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(msg2));
                     }
                     else
                     {
@@ -468,8 +464,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(cachedAnwers5, out var recievingClient2))
                     {
                         _ = _senderCache.Remove(cachedAnwers5);
-                        var respMsg2 = new ServerResponse<SignCertificateResponse>(msg5);
-                        context.Send(recievingClient2.Item1, respMsg2);
+                        context.Send(recievingClient2.Item1, new ServerResponse<SignCertificateResponse>(msg5));
                     }
                     else
                     {
@@ -484,8 +479,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(cachedAnwers6, out var recievingClient3))
                     {
                         _ = _senderCache.Remove(cachedAnwers6);
-                        var respMsg3 = new ServerResponse<SetClientCertificateResponse>(msg6);
-                        context.Send(recievingClient3.Item1, respMsg3);
+                        context.Send(recievingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(msg6));
                     }
                     else
                     {
@@ -500,8 +494,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id7, out var recievingClient7))
                     {
                         _ = _senderCache.Remove(id7);
-                        var respMsg7 = new ServerResponse<PrepareArtifactResponse>(msg7);
-                        context.Send(recievingClient7.Item1, respMsg7);
+                        context.Send(recievingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(msg7));
                     }
                     else
                     {
@@ -830,8 +823,7 @@ namespace Telbezo.Deploy.Worker.Actors
         /// </summary>
         internal static bool IsFirstSetupRun()
         {
-            var localRepoDeployFile = DeployHelper.GetDeployFile();
-            return string.IsNullOrEmpty(localRepoDeployFile);
+            return string.IsNullOrEmpty(DeployHelper.GetDeployFile());
         }
     }
 }
