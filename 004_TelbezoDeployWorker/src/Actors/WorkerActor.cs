@@ -53,10 +53,10 @@ namespace Telbezo.Deploy.Worker.Actors
         {
             switch (context.Message)
             {
-                case Stopped st:
+                case Stopped:
                     break;
 
-                case RunDeploy rd:
+                case RunDeploy:
                     _logger.LogInformation("Got RunDeploy");
                     // Entries older than five minutes are dropped before the busy check, so a
                     // deploy whose completion never arrived blocks new RunDeploy messages for at
@@ -94,7 +94,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         // The 20 second pause gives the `dotnet --info` check time to finish. If
                         // that check fails, the process exits with -1 before the server is told
                         // anything.
-                        var sp = Task.Delay(TimeSpan.FromSeconds(20));
+                        var pause = Task.Delay(TimeSpan.FromSeconds(20));
                         _ = DotnetInfo.GetDotnetInfoResponse(_logger).ContinueWith(r =>
                         {
                             if (r.Result.IsT1)
@@ -105,7 +105,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         });
                         // ReenterAfter runs the continuation on the actor's own thread, so the
                         // context can be used there without racing other messages.
-                        context.ReenterAfter(sp, () =>
+                        context.ReenterAfter(pause, () =>
                         {
                             _logger.LogInformation("IsFirstSetupRun '{clientName}': continue", _config.ClientName);
                             context.Request(_config.Server, new SetProductsInfoCommand { ClientName = _config.ClientName });
@@ -380,14 +380,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case GetVariablesResponse msg1:
-                    _logger.LogInformation("got GetVariablesResponse '{artifact}': {variables}", msg1.ArtifactName, string.Join(", ", msg1.Variables.Select(x => x.Key)));
-                    var id1 = GetMsgId(msg1);
+                case GetVariablesResponse variablesResponse:
+                    _logger.LogInformation("got GetVariablesResponse '{artifact}': {variables}", variablesResponse.ArtifactName, string.Join(", ", variablesResponse.Variables.Select(x => x.Key)));
+                    var id1 = GetMsgId(variablesResponse);
                     CleanUpSenderCache();
                     if (_senderCache.TryGetValue(id1, out var recievingClient11))
                     {
                         _ = _senderCache.Remove(id1);
-                        context.Send(recievingClient11.Item1, new ServerResponse<GetVariablesResponse>(msg1));
+                        context.Send(recievingClient11.Item1, new ServerResponse<GetVariablesResponse>(variablesResponse));
                     }
                     else
                     {
@@ -395,14 +395,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case GetVelopackFileResponse msg2:
-                    _logger.LogInformation("got GetVelopackFileResponse: {file} ({size})", msg2.FileName, msg2.Data.Length);
-                    var id2 = GetMsgId(msg2);
+                case GetVelopackFileResponse velopackFileResponse:
+                    _logger.LogInformation("got GetVelopackFileResponse: {file} ({size})", velopackFileResponse.FileName, velopackFileResponse.Data.Length);
+                    var id2 = GetMsgId(velopackFileResponse);
                     CleanUpSenderCache();
                     if (_senderCache.TryGetValue(id2, out var recievingClient12))
                     {
                         _ = _senderCache.Remove(id2);
-                        context.Send(recievingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(msg2));
+                        context.Send(recievingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
                     }
                     else
                     {
@@ -410,7 +410,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetTraefikConfigCommand msg3:
+                case SetTraefikConfigCommand traefikConfig:
                     _logger.LogInformation("got SetTraefikConfigCommand");
                     // The directory is created on demand, and routes.yml is overwritten completely
                     // with each command.
@@ -425,7 +425,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         var path = Path.Combine(dirPath, "routes.yml");
                         // A write failure is logged and swallowed. The server gets no error reply,
                         // so it only notices through later product info.
-                        File.WriteAllText(path, msg3.Routes);
+                        File.WriteAllText(path, traefikConfig.Routes);
                         _logger.LogInformation("wrote {file}", path);
                     }
                     catch (Exception ex)
@@ -434,11 +434,11 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetEnvsCommand msg4:
+                case SetEnvsCommand envs:
                     _logger.LogInformation("got SetEnvsCommand");
                     try
                     {
-                        foreach (var entry in msg4.Entries)
+                        foreach (var entry in envs.Entries)
                         {
                             // Variables are set at machine level, which needs elevated rights. The
                             // value takes effect for newly started processes, not for this one or
@@ -449,7 +449,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         // throws, the old hash remains, and the next report shows the server a
                         // mismatch.
                         var envsHashFile = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
-                        File.WriteAllBytes(envsHashFile, msg4.GetHash());
+                        File.WriteAllBytes(envsHashFile, envs.GetHash());
                     }
                     catch (Exception ex)
                     {
@@ -457,14 +457,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SignCertificateResponse msg5:
+                case SignCertificateResponse signResponse:
                     _logger.LogInformation("got SignCertificateResponse");
-                    var cachedAnwers5 = GetMsgId(msg5);
+                    var cachedAnwers5 = GetMsgId(signResponse);
                     CleanUpSenderCache();
                     if (_senderCache.TryGetValue(cachedAnwers5, out var recievingClient2))
                     {
                         _ = _senderCache.Remove(cachedAnwers5);
-                        context.Send(recievingClient2.Item1, new ServerResponse<SignCertificateResponse>(msg5));
+                        context.Send(recievingClient2.Item1, new ServerResponse<SignCertificateResponse>(signResponse));
                     }
                     else
                     {
@@ -472,14 +472,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetClientCertificateResponse msg6:
+                case SetClientCertificateResponse clientCertificateResponse:
                     _logger.LogInformation("got SetClientCertificateResponse");
-                    var cachedAnwers6 = GetMsgId(msg6);
+                    var cachedAnwers6 = GetMsgId(clientCertificateResponse);
                     CleanUpSenderCache();
                     if (_senderCache.TryGetValue(cachedAnwers6, out var recievingClient3))
                     {
                         _ = _senderCache.Remove(cachedAnwers6);
-                        context.Send(recievingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(msg6));
+                        context.Send(recievingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
                     }
                     else
                     {
@@ -487,14 +487,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case PrepareArtifactResponse msg7:
-                    _logger.LogInformation("got PrepareArtifactResponse {artifact}", msg7.ArtifactName);
-                    var id7 = GetMsgId(msg7);
+                case PrepareArtifactResponse prepareResponse:
+                    _logger.LogInformation("got PrepareArtifactResponse {artifact}", prepareResponse.ArtifactName);
+                    var id7 = GetMsgId(prepareResponse);
                     CleanUpSenderCache();
                     if (_senderCache.TryGetValue(id7, out var recievingClient7))
                     {
                         _ = _senderCache.Remove(id7);
-                        context.Send(recievingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(msg7));
+                        context.Send(recievingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
                     }
                     else
                     {
@@ -502,7 +502,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case ServerPing msg8:
+                case ServerPing ping:
                     _logger.LogDebug("Got ServerPing");
                     // The pong is sent with Send, not Request, so the server sees no sender for
                     // it.
@@ -510,51 +510,51 @@ namespace Telbezo.Deploy.Worker.Actors
                     {
                         ClientName = _config.ClientName,
                     });
-                    if (msg8.WithRunDeploy)
+                    if (ping.WithRunDeploy)
                     {
-                        _logger.LogInformation("Initiate RunDeploy, after ServerPing and with a delay of {delay}s", msg8.RunDeployDelaySeconds);
+                        _logger.LogInformation("Initiate RunDeploy, after ServerPing and with a delay of {delay}s", ping.RunDeployDelaySeconds);
                         // RunDeploy is scheduled instead of sent directly so the server can spread
                         // load over several workers. A delay of zero sends it on the next
                         // scheduler tick.
-                        context.Scheduler().SendOnce(TimeSpan.FromSeconds(msg8.RunDeployDelaySeconds), context.Self, new RunDeploy());
+                        context.Scheduler().SendOnce(TimeSpan.FromSeconds(ping.RunDeployDelaySeconds), context.Self, new RunDeploy());
                     }
                     break;
 
-                case AddHostsEntryCommand msg9:
+                case AddHostsEntryCommand addHostsEntry:
                     // On a first setup run hosts entries are not written, but they are still
                     // removed by RemoveHostsEntryCommand.
                     if (IsFirstSetupRun())
                     {
-                        _logger.LogInformation("AddHostsEntry: {host} skipped. (IsFirstSetupRun) ", msg9.HostName);
+                        _logger.LogInformation("AddHostsEntry: {host} skipped. (IsFirstSetupRun) ", addHostsEntry.HostName);
                         break;
                     }
                     // Host name and IP are joined into command line arguments, so values
                     // containing whitespace or quotes are rejected. A null value passes this
                     // check.
-                    if (!IsSafeArgument(msg9.HostName) || !IsSafeArgument(msg9.Ip))
+                    if (!IsSafeArgument(addHostsEntry.HostName) || !IsSafeArgument(addHostsEntry.Ip))
                     {
                         _logger.LogWarning("AddHostsEntry: invalid argument skipped");
                         break;
                     }
-                    _logger.LogInformation("AddHostsEntry: {host}", msg9.HostName);
+                    _logger.LogInformation("AddHostsEntry: {host}", addHostsEntry.HostName);
                     var currentWorkingDir3 = new FileInfo(Environment.ProcessPath!).Directory!.FullName;
                     // The result of the hosts update is discarded. Success shows only in the next
                     // hosts collection.
-                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir3, ["--target EnsureHostsEntry", "--ip " + msg9.Ip, "--hostname " + msg9.HostName]);
+                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir3, ["--target EnsureHostsEntry", "--ip " + addHostsEntry.Ip, "--hostname " + addHostsEntry.HostName]);
                     break;
 
-                case RemoveHostsEntryCommand msg10:
-                    if (!IsSafeArgument(msg10.HostName))
+                case RemoveHostsEntryCommand removeHostsEntry:
+                    if (!IsSafeArgument(removeHostsEntry.HostName))
                     {
                         _logger.LogWarning("RemoveHostsEntry: invalid argument skipped");
                         break;
                     }
-                    _logger.LogInformation("RemoveHostsEntry: {host}", msg10.HostName);
+                    _logger.LogInformation("RemoveHostsEntry: {host}", removeHostsEntry.HostName);
                     var currentWorkingDir4 = new FileInfo(Environment.ProcessPath!).Directory!.FullName;
-                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir4, ["--target RemoveHostsEntry", "--hostname " + msg10.HostName]);
+                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir4, ["--target RemoveHostsEntry", "--hostname " + removeHostsEntry.HostName]);
                     break;
 
-                case StartWorkerCommand msg11:
+                case StartWorkerCommand:
                     _logger.LogInformation("got StartWorkerCommand");
                     var exec = new ExecuteStrategy(_logger);
                     var selfExe = new FileInfo(Environment.ProcessPath!);
@@ -588,17 +588,17 @@ namespace Telbezo.Deploy.Worker.Actors
                     });
                     break;
 
-                case StopWorkerCommand msg12:
+                case StopWorkerCommand:
                     _logger.LogInformation("got StopWorkerCommand");
                     // Stopping the host application ends this worker process, so messages still
                     // queued are not handled.
                     _lifetime.StopApplication();
                     break;
 
-                case RestartServiceCommand msg13:
+                case RestartServiceCommand restartService:
                     _logger.LogInformation("got RestartServiceCommand");
                     var exec2 = new ExecuteStrategy(_logger);
-                    var selfExe2 = new FileInfo(DeployConstants.GetDeployFileName(msg13.Path));
+                    var selfExe2 = new FileInfo(DeployConstants.GetDeployFileName(restartService.Path));
                     if (!selfExe2.Exists)
                     {
                         _logger.LogError("deployer not found: {path}", selfExe2.FullName);
@@ -640,10 +640,10 @@ namespace Telbezo.Deploy.Worker.Actors
                         }
                     });
                     break;
-                case StopServiceCommand msg14:
+                case StopServiceCommand stopService:
                     _logger.LogInformation("got StopServiceCommand");
                     var exec3 = new ExecuteStrategy(_logger);
-                    var selfExe3 = new FileInfo(DeployConstants.GetDeployFileName(msg14.Path));
+                    var selfExe3 = new FileInfo(DeployConstants.GetDeployFileName(stopService.Path));
                     if (!selfExe3.Exists)
                     {
                         _logger.LogError("deployer not found: {path}", selfExe3.FullName);
