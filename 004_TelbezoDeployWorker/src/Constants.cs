@@ -28,5 +28,5 @@ public static class Constants
 
     public static TimeSpan ThreadPoolStatsTimeout = TimeSpan.FromSeconds(2);
 
-    public static ErrorResponse NeedToLodcrtError = new ErrorResponse("Need to rebuild performance counter setting");
+    public static ErrorResponse NeedToLodctrError = new ErrorResponse("Need to rebuild performance counter setting");
 }

@@ -176,7 +176,7 @@ public class ProductsActor : IActor
         // A counter index error from the list run triggers one elevated "lodctr" run to rebuild
         // the performance counters. The original error is still returned, so the list is only
         // correct after a later collect.
-        if (result.IsT1 && result.AsT1 == Constants.NeedToLodcrtError)
+        if (result.IsT1 && result.AsT1 == Constants.NeedToLodctrError)
         {
             _logger.LogInformation("NeedToLodcrtError");
 
@@ -205,13 +205,13 @@ public class ProductsActor : IActor
             _logger.LogDebug("Got error: {error}", error);
 
             // This matches the error the deploy tool writes when the performance counter names are
-            // corrupt. Only this error is mapped to NeedToLodcrtError, and any other error text
+            // corrupt. Only this error is mapped to NeedToLodctrError, and any other error text
             // goes on to parse info.
             var regexError = new Regex("Cannot load Counter Name data because an invalid index", RegexOptions.IgnoreCase);
             if (regexError.IsMatch(error))
             {
                 _logger.LogDebug("return NeedToLodcrtError");
-                return Constants.NeedToLodcrtError;
+                return Constants.NeedToLodctrError;
             }
         }
 

@@ -160,10 +160,10 @@ namespace Telbezo.Deploy.Worker.Actors
                         // The stored hash is the one written after the last SetEnvsCommand.
                         // Sending it lets the server compare it with its own environment set; when
                         // no file exists, EnvsHash stays empty.
-                        var hasheFileName = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
-                        if (File.Exists(hasheFileName))
+                        var hashFileName = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
+                        if (File.Exists(hashFileName))
                         {
-                            cmd.EnvsHash = ByteString.CopyFrom(File.ReadAllBytes(hasheFileName));
+                            cmd.EnvsHash = ByteString.CopyFrom(File.ReadAllBytes(hashFileName));
                         }
 
                         // Hosts entries are collected through an external process, so the command
@@ -365,14 +365,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     // Expired entries are purged before the lookup, so a response arriving more
                     // than ten minutes after its request is not delivered.
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id, out var recievingClient1))
+                    if (_senderCache.TryGetValue(id, out var receivingClient1))
                     {
                         // The entry is removed on first delivery, so a duplicate response from the
                         // server finds no sender and only logs a warning.
                         _ = _senderCache.Remove(id);
                         // Wrapping in ServerResponse lets the local requester tell a forwarded
                         // server reply apart from the raw message type.
-                        context.Send(recievingClient1.Item1, new ServerResponse<TransformSettingsResponse>(msg));
+                        context.Send(receivingClient1.Item1, new ServerResponse<TransformSettingsResponse>(msg));
                     }
                     else
                     {
@@ -384,10 +384,10 @@ namespace Telbezo.Deploy.Worker.Actors
                     _logger.LogInformation("got GetVariablesResponse '{artifact}': {variables}", variablesResponse.ArtifactName, string.Join(", ", variablesResponse.Variables.Select(x => x.Key)));
                     var id1 = GetMsgId(variablesResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id1, out var recievingClient11))
+                    if (_senderCache.TryGetValue(id1, out var receivingClient11))
                     {
                         _ = _senderCache.Remove(id1);
-                        context.Send(recievingClient11.Item1, new ServerResponse<GetVariablesResponse>(variablesResponse));
+                        context.Send(receivingClient11.Item1, new ServerResponse<GetVariablesResponse>(variablesResponse));
                     }
                     else
                     {
@@ -399,10 +399,10 @@ namespace Telbezo.Deploy.Worker.Actors
                     _logger.LogInformation("got GetVelopackFileResponse: {file} ({size})", velopackFileResponse.FileName, velopackFileResponse.Data.Length);
                     var id2 = GetMsgId(velopackFileResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id2, out var recievingClient12))
+                    if (_senderCache.TryGetValue(id2, out var receivingClient12))
                     {
                         _ = _senderCache.Remove(id2);
-                        context.Send(recievingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
+                        context.Send(receivingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
                     }
                     else
                     {
@@ -461,10 +461,10 @@ namespace Telbezo.Deploy.Worker.Actors
                     _logger.LogInformation("got SignCertificateResponse");
                     var cachedAnwers5 = GetMsgId(signResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers5, out var recievingClient2))
+                    if (_senderCache.TryGetValue(cachedAnwers5, out var receivingClient2))
                     {
                         _ = _senderCache.Remove(cachedAnwers5);
-                        context.Send(recievingClient2.Item1, new ServerResponse<SignCertificateResponse>(signResponse));
+                        context.Send(receivingClient2.Item1, new ServerResponse<SignCertificateResponse>(signResponse));
                     }
                     else
                     {
@@ -476,10 +476,10 @@ namespace Telbezo.Deploy.Worker.Actors
                     _logger.LogInformation("got SetClientCertificateResponse");
                     var cachedAnwers6 = GetMsgId(clientCertificateResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers6, out var recievingClient3))
+                    if (_senderCache.TryGetValue(cachedAnwers6, out var receivingClient3))
                     {
                         _ = _senderCache.Remove(cachedAnwers6);
-                        context.Send(recievingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
+                        context.Send(receivingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
                     }
                     else
                     {
@@ -491,10 +491,10 @@ namespace Telbezo.Deploy.Worker.Actors
                     _logger.LogInformation("got PrepareArtifactResponse {artifact}", prepareResponse.ArtifactName);
                     var id7 = GetMsgId(prepareResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id7, out var recievingClient7))
+                    if (_senderCache.TryGetValue(id7, out var receivingClient7))
                     {
                         _ = _senderCache.Remove(id7);
-                        context.Send(recievingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
+                        context.Send(receivingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
                     }
                     else
                     {
