@@ -199,26 +199,26 @@ public class ClientDeploySystem
         try
         {
             {
-                var p = await _system.Root.RequestSave<Worker.Messages.ServerResponse<PrepareArtifactResponse>>(_workerPID, prepare, Constants.ActorTimeServer_30Sec);
-                if (p.IsError)
+                var prepareResult = await _system.Root.RequestSave<Worker.Messages.ServerResponse<PrepareArtifactResponse>>(_workerPID, prepare, Constants.ActorTimeServer_30Sec);
+                if (prepareResult.IsError)
                 {
-                    _logger.LogError("Prepare failed: {msg}", p.Msg);
+                    _logger.LogError("Prepare failed: {msg}", prepareResult.Msg);
                     // Environment.Exit ends the whole process, so nothing after it in this method
                     // runs.
                     Environment.Exit(-1);
                 }
-                var prepareResponse = p.Response;
+                var prepareResponse = prepareResult.Response;
                 if (!string.IsNullOrEmpty(prepareResponse?.Response?.DownloadUrl))
                 {
-                    var w = await _system.Root.RequestSave<Worker.Messages.DownloadProductResponse>(_downloaderPID,
+                    var downloadResult = await _system.Root.RequestSave<Worker.Messages.DownloadProductResponse>(_downloaderPID,
                                                     new Worker.Messages.DownloadProduct(prepareResponse.Response.DownloadUrl),
                                                     Constants.ActorTimeServer_30Sec);
-                    if (w.IsError)
+                    if (downloadResult.IsError)
                     {
-                        _logger.LogError("Download failed: {msg}", w.Msg);
+                        _logger.LogError("Download failed: {msg}", downloadResult.Msg);
                         Environment.Exit(-1);
                     }
-                    var downloadResponse = w.Response;
+                    var downloadResponse = downloadResult.Response;
                     if (downloadResponse?.StreamResponse.IsT0 ?? false)
                     {
                         var nameParts = RegexHelpers.ParseArtifactName(prepareResponse.Response.ArtifactName);
@@ -267,8 +267,8 @@ public class ClientDeploySystem
                             if (entry.FullName.Equals(settingsName, StringComparison.OrdinalIgnoreCase))
                             {
                                 _logger.LogInformation("Found {settingsName}", settingsName);
-                                var str = entry.Open();
-                                using var strReader = new StreamReader(str);
+                                var settingsStream = entry.Open();
+                                using var settingsReader = new StreamReader(settingsStream);
                                 // Only the first two parts of the downloaded file name identify
                                 // the artifact for the transformation.
                                 var productPathParts = RegexHelpers.ParseArtifactName(downloadResponse.FileName);
@@ -277,19 +277,19 @@ public class ClientDeploySystem
                                     ArtifactName = RegexHelpers.GetName(productPathParts.Item1, productPathParts.Item2, "", "", "", "", ""),
                                     FileName = settingsName,
                                     ClientName = ClientName,
-                                    Content = strReader.ReadToEnd()
+                                    Content = settingsReader.ReadToEnd()
                                 });
-                                var rs = await _system.Root.RequestSave<ServerResponse<TransformSettingsResponse>>(_workerPID, request, Constants.ActorTimeServer_30Sec);
-                                if (rs.IsError)
+                                var transformResult = await _system.Root.RequestSave<ServerResponse<TransformSettingsResponse>>(_workerPID, request, Constants.ActorTimeServer_30Sec);
+                                if (transformResult.IsError)
                                 {
-                                    _logger.LogError("Transform failed: {msg}", rs.Msg);
+                                    _logger.LogError("Transform failed: {msg}", transformResult.Msg);
                                     Environment.Exit(-1);
                                 }
 
-                                var content = rs.Response.Response.Content;
+                                var content = transformResult.Response.Response.Content;
                                 _logger.LogInformation("Writing {settingsName}", settingsName);
                                 await File.WriteAllTextAsync(Path.Combine(productPath, settingsName), content);
-                                str.Close();
+                                settingsStream.Close();
                                 continue;
                             }
                             if (NupkgExtractor.IsExcludeEntry(entry))
@@ -665,10 +665,10 @@ public class ClientDeploySystem
             {
                 return new ErrorResponse($"{response.StatusCode}: {response.ReasonPhrase}");
             }
-            var r = await response.Content.ReadAsStringAsync(cancellationToken);
+            var body = await response.Content.ReadAsStringAsync(cancellationToken);
             // An empty body counts as failure, so the caller never receives an empty client name
             // or token.
-            return (!string.IsNullOrEmpty(r) ? r : new ErrorResponse("Empty Respose"));
+            return (!string.IsNullOrEmpty(body) ? body : new ErrorResponse("Empty Respose"));
         }
         catch (Exception ex)
         {
@@ -705,14 +705,14 @@ public class ClientDeploySystem
         {
             creds = new X509SigningCredentials(cert);
         }
-        var token = new SecurityTokenDescriptor
+        var tokenDescriptor = new SecurityTokenDescriptor
         {
             Subject = claimsIdentity,
             SigningCredentials = creds,
             Expires = DateTime.UtcNow.AddMinutes(1)
         };
         var handler = new JwtSecurityTokenHandler();
-        SecurityToken securityToken = handler.CreateToken(token);
+        SecurityToken securityToken = handler.CreateToken(tokenDescriptor);
         return handler.WriteToken(securityToken);
     }
 
@@ -739,8 +739,8 @@ public class ClientDeploySystem
             {
                 return new ErrorResponse($"{response.StatusCode}: {response.ReasonPhrase}");
             }
-            var r = await response.Content.ReadAsStringAsync(cancellationToken);
-            return (!string.IsNullOrEmpty(r) ? r : new ErrorResponse("Empty Respose"));
+            var body = await response.Content.ReadAsStringAsync(cancellationToken);
+            return (!string.IsNullOrEmpty(body) ? body : new ErrorResponse("Empty Respose"));
         }
         catch (Exception ex)
         {

@@ -44,7 +44,7 @@ public class ProductsActor : IActor
                 context.Respond(_cache ?? new([], string.Empty));
                 break;
 
-            case GetProductInfoByPattern x:
+            case GetProductInfoByPattern request:
                 // While the cache is still empty, a collect is queued to self and an empty
                 // ProductInfo is returned right away. Callers have to retry after the collect
                 // finishes.
@@ -57,7 +57,7 @@ public class ProductsActor : IActor
                 {
                     // Sorting by Name makes the result the same every time when several products
                     // match the pattern, because the first one alphabetically always wins.
-                    var product = _cache.Products.Where(b => x.Pattern.IsMatch(b.Name))
+                    var product = _cache.Products.Where(b => request.Pattern.IsMatch(b.Name))
                                          .OrderBy(x => x.Name)
                                          .FirstOrDefault();
                     context.Respond(product ?? new ProductInfo());
@@ -65,8 +65,8 @@ public class ProductsActor : IActor
 
                 break;
 
-            case GetProductInfoByPath x:
-                context.Respond(await GetProductInfo(x.Path));
+            case GetProductInfoByPath request:
+                context.Respond(await GetProductInfo(request.Path));
                 break;
         }
     }
@@ -81,10 +81,10 @@ public class ProductsActor : IActor
 
         using var tracer = new Tracer("CollectProductInfoEntries");
 
-        var r = await CollectProductInfoEntries(CancellationToken.None);
-        if (r.IsT0)
+        var collected = await CollectProductInfoEntries(CancellationToken.None);
+        if (collected.IsT0)
         {
-            var infos = r.AsT0;
+            var infos = collected.AsT0;
             var routesConfig = string.Empty;
 
             #region handle traefik
@@ -93,9 +93,9 @@ public class ProductsActor : IActor
             // file is missing, routesConfig stays empty.
             if (infos.Where(x => DeployConstants.IsTraefik(x.Name)).Any())
             {
-                var _path =
+                var traefikConfigDir =
                     System.IO.Path.Combine(DeployConstants.GetPathOfProducts(_config.BasePath, _config.ClientName), DeployConstants.PathOfTraefikConfig);
-                var traefikPath = System.IO.Path.Combine(_path, "routes.yml");
+                var traefikPath = System.IO.Path.Combine(traefikConfigDir, "routes.yml");
                 if (System.IO.File.Exists(traefikPath))
                 {
                     routesConfig = System.IO.File.ReadAllText(traefikPath);
@@ -106,9 +106,9 @@ public class ProductsActor : IActor
 
             result = new(infos?.ToArray() ?? [], routesConfig);
         }
-        else if (r.IsT1)
+        else if (collected.IsT1)
         {
-            _logger.LogError("failed to collect: {error}", r.AsT1.GetErrorMessage());
+            _logger.LogError("failed to collect: {error}", collected.AsT1.GetErrorMessage());
         }
         tracer.Stop();
         return result;
@@ -241,13 +241,13 @@ public class ProductsActor : IActor
 
         // Lines before the start marker are skipped. The first line that does not match after it
         // ends the scan, and the list is only valid if that line is the end marker.
-        var _start = false;
-        var _end = false;
+        var startFound = false;
+        var endFound = false;
         foreach (var s in info.Split("\n").Select(x => x.Trim()))
         {
-            if (!_start)
+            if (!startFound)
             {
-                _start = s.Equals(DeployConstants.ListResultStart)
+                startFound = s.Equals(DeployConstants.ListResultStart)
                         || s.Equals(DeployConstants.ListResultStartOld);
                 continue;
             }
@@ -308,14 +308,14 @@ public class ProductsActor : IActor
             }
             else
             {
-                _end = s.Equals(DeployConstants.ListResultEnd);
+                endFound = s.Equals(DeployConstants.ListResultEnd);
                 break;
             }
         }
         // A start marker with no end marker means the output was cut off or broken. If no start
         // marker is found at all, the result is never an error here but falls through to the
         // "empty result" check.
-        if (_start && !_end)
+        if (startFound && !endFound)
         {
             return new ErrorResponse("Failed to analyse '" + info + "'");
         }

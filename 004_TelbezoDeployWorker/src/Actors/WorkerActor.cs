@@ -459,11 +459,11 @@ namespace Telbezo.Deploy.Worker.Actors
 
                 case SignCertificateResponse signResponse:
                     _logger.LogInformation("got SignCertificateResponse");
-                    var cachedAnwers5 = GetMsgId(signResponse);
+                    var id5 = GetMsgId(signResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers5, out var receivingClient2))
+                    if (_senderCache.TryGetValue(id5, out var receivingClient2))
                     {
-                        _ = _senderCache.Remove(cachedAnwers5);
+                        _ = _senderCache.Remove(id5);
                         context.Send(receivingClient2.Item1, new ServerResponse<SignCertificateResponse>(signResponse));
                     }
                     else
@@ -474,11 +474,11 @@ namespace Telbezo.Deploy.Worker.Actors
 
                 case SetClientCertificateResponse clientCertificateResponse:
                     _logger.LogInformation("got SetClientCertificateResponse");
-                    var cachedAnwers6 = GetMsgId(clientCertificateResponse);
+                    var id6 = GetMsgId(clientCertificateResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers6, out var receivingClient3))
+                    if (_senderCache.TryGetValue(id6, out var receivingClient3))
                     {
-                        _ = _senderCache.Remove(cachedAnwers6);
+                        _ = _senderCache.Remove(id6);
                         context.Send(receivingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
                     }
                     else
