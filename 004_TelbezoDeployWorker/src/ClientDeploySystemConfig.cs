@@ -23,7 +23,7 @@ public class ClientDeploySystemConfig
                 fullValue = $"https://{fullValue}";
             }
 
-            _serverAddress = Uri.TryCreate(fullValue, UriKind.Absolute, out var s) ? s.ToString() : string.Empty;
+            _serverAddress = Uri.TryCreate(fullValue, UriKind.Absolute, out var uri) ? uri.ToString() : string.Empty;
 
             // URI von GenerateTokenHandler hat am Ende einen /, hier ist er ggf. ungültig
             if (_serverAddress.EndsWith('/'))

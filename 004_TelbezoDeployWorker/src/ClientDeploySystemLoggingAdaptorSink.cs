@@ -100,7 +100,7 @@ public class ClientDeploySystemLoggingAdaptorSink : ILogEventSink
 
         // Removes only when the registered instance is this same object, so removing an older
         // system leaves a newer one under that name in place.
-        if (_systems.TryGetValue(cds.ClientName, out var cds2) && cds == cds2)
+        if (_systems.TryGetValue(cds.ClientName, out var registered) && cds == registered)
         {
             _ = _systems.TryRemove(cds.ClientName, out _);
         }

@@ -11,14 +11,14 @@ namespace Telbezo.Deploy.Worker;
 /// </summary>
 public class ClientDeploySystemManager : IAsyncDisposable
 {
-    private readonly Func<ClientDeploySystem> _worker2Factory;
+    private readonly Func<ClientDeploySystem> _clientDeploySystemFactory;
     private readonly ILogger<ClientDeploySystemManager> _logger;
     private readonly Dictionary<string, ClientDeploySystem> _clientDeploySystems;
     private CancellationTokenSource _internalDelayCancellationTokenSource;
 
-    public ClientDeploySystemManager(Func<ClientDeploySystem> worker2Factory, ILogger<ClientDeploySystemManager> logger)
+    public ClientDeploySystemManager(Func<ClientDeploySystem> clientDeploySystemFactory, ILogger<ClientDeploySystemManager> logger)
     {
-        _worker2Factory = worker2Factory;
+        _clientDeploySystemFactory = clientDeploySystemFactory;
         _logger = logger;
         _clientDeploySystems = [];
         _internalDelayCancellationTokenSource = new();
@@ -61,7 +61,7 @@ public class ClientDeploySystemManager : IAsyncDisposable
         // this one.
         _internalDelayCancellationTokenSource = new();
 
-        var clientDeploySystem = _worker2Factory();
+        var clientDeploySystem = _clientDeploySystemFactory();
         var prepareResult = await clientDeploySystem.Login(authInfo, cancellationToken);   // reg. client
         // A certificate passed in is disposed here once login is done, so callers must not use it
         // afterwards.
@@ -114,7 +114,7 @@ public class ClientDeploySystemManager : IAsyncDisposable
         else
         {
             _logger.LogWarning("Not connected: {name}, {reason}", clientDeploySystem.ClientName, result.AsT1.Text);
-            await DisposeWorker2(clientDeploySystem.ClientName);
+            await DisposeWorker(clientDeploySystem.ClientName);
         }
 
         // The "Connected" metric is sent only when the start succeeded and returned true.
@@ -139,15 +139,15 @@ public class ClientDeploySystemManager : IAsyncDisposable
     {
         _logger.LogInformation("Dispose all workers");
 
-        // Iterates over a copy because DisposeWorker2 removes entries from the dictionary.
+        // Iterates over a copy because DisposeWorker removes entries from the dictionary.
         var names = _clientDeploySystems.ToArray();
-        foreach (var (id, _) in names)
+        foreach (var (clientName, _) in names)
         {
-            await DisposeWorker2(id);
+            await DisposeWorker(clientName);
         }
     }
 
-    private async Task DisposeWorker2(string clientName)
+    private async Task DisposeWorker(string clientName)
     {
         _logger.LogInformation("Disposing Worker {name}", clientName);
 

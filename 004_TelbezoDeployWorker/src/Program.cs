@@ -46,12 +46,12 @@ public class Program {
 		Log.Logger = loggerconfig.CreateLogger();
 		Log.Logger.Information("Path is {path}", pathToContentRoot);
 
-		var logger = new LoggerFactory().AddSerilog(Log.Logger);
-		Proto.Log.SetLoggerFactory(logger);
+		var loggerFactory = new LoggerFactory().AddSerilog(Log.Logger);
+		Proto.Log.SetLoggerFactory(loggerFactory);
 
 		try {
-			var logDeny = await CheckIsElevated(logger.CreateLogger(typeof(Program)));
-			if (!logDeny) {
+			var isElevated = await CheckIsElevated(loggerFactory.CreateLogger(typeof(Program)));
+			if (!isElevated) {
 				Log.Logger.Error("Does not pass test deploy --target iselevated");
 				return;
 			}
@@ -96,8 +96,8 @@ public class Program {
 		var config = new RunProcessConfig(file, ["--target IsElevated"]) { ReturnMessages = true };
 		var exec = new ExecuteStrategy(logger);
 		var (res, content, error) = await exec.RunProcess(config);
-		var groups = new System.Text.RegularExpressions.Regex("IsElevated: true");
-		return !string.IsNullOrEmpty(content) && groups.IsMatch(content);
+		var elevatedPattern = new System.Text.RegularExpressions.Regex("IsElevated: true");
+		return !string.IsNullOrEmpty(content) && elevatedPattern.IsMatch(content);
 	}
 
 	static async Task RunService(IConfigurationRoot configuration, ClientDeploySystemLoggingAdaptorSink cdsSink) {
@@ -125,10 +125,10 @@ public class Program {
 		var finder = host.Services.GetService<AuthFinder>();
 		var cds = host.Services.GetService<ClientDeploySystem>();
 		foreach (var auth in finder.GetAuths(cds.ClientName)) {
-			var loginOneOf = await cds!.Login(auth, CancellationToken.None);
+			var loginResult = await cds!.Login(auth, CancellationToken.None);
 			if (auth.IsT1)
 				auth.AsT1.Dispose();
-			if(loginOneOf.IsT0 && loginOneOf.AsT0) {
+			if(loginResult.IsT0 && loginResult.AsT0) {
 				await cds.Initialize(CancellationToken.None);
 				await cds.Download(productName, execute, asSudo, CancellationToken.None);
 				break;

@@ -88,13 +88,13 @@ public class Startup
 			Log.Error("no cds");
 			return Results.Ok();
 		}
-		var gr = new Deploy.Messages.GetVelopackFileRequest()
+		var request = new Deploy.Messages.GetVelopackFileRequest()
 		{
 			FileName = "releases.win-x64.json",
 			ClientName = cds.ClientName,
 			Product = GetVpkProduct(vpkProduct),
 		};
-		var got = await cds.GetVelopackFile(gr);
+		var got = await cds.GetVelopackFile(request);
         Log.Debug("vpk: got releases {size}", got?.Data.Length);
         if (got == null || got.Data.Length == 0) {
 			Log.Error("no releases");
@@ -141,13 +141,13 @@ public class Startup
         if (cds == null) {
 			return Results.BadRequest("no cds");
 		}
-		var gr = new Deploy.Messages.GetVelopackFileRequest()
+		var request = new Deploy.Messages.GetVelopackFileRequest()
 		{
 			FileName = asset,
 			ClientName = cds.ClientName,
 			Product = GetVpkProduct(vpkProduct),
 		};
-		var got = await cds.GetVelopackFile(gr);
+		var got = await cds.GetVelopackFile(request);
 		if (got.Data.Length > 0) {
 			return Results.File(got.Data.ToByteArray(), null, asset);
 		}

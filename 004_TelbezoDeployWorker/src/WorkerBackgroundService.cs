@@ -19,7 +19,7 @@ public class WorkerBackgroundService : BackgroundService
     /// <summary>
     /// The delay used for the first failed round, and restored after every successful one.
     /// </summary>
-    private static readonly TimeSpan minBackoffDelayInMilliseconds = TimeSpan.FromSeconds(2);
+    private static readonly TimeSpan MinBackoffDelay = TimeSpan.FromSeconds(2);
     private readonly ILogger<WorkerBackgroundService> _logger;
     private readonly ClientDeploySystemConfig _config;
     private readonly ClientDeploySystemManager _manager;
@@ -27,7 +27,7 @@ public class WorkerBackgroundService : BackgroundService
     private readonly Random _random;
     private readonly System.Timers.Timer _exitTimer;
 
-    private TimeSpan _currentDelayAfterError = minBackoffDelayInMilliseconds;
+    private TimeSpan _currentDelayAfterError = MinBackoffDelay;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="WorkerBackgroundService"/> class.
@@ -100,7 +100,7 @@ public class WorkerBackgroundService : BackgroundService
             bool gotWork = executeResult.IsT0 && executeResult.AsT0;
             if (gotWork is true)
             {
-                _currentDelayAfterError = minBackoffDelayInMilliseconds;
+                _currentDelayAfterError = MinBackoffDelay;
                 delay = _config.GetRestartIntervall();
                 _logger.LogInformation("Pause for: {time}", delay);
                 // Stopping and then starting the timer resets its full six-hour interval.
@@ -171,9 +171,9 @@ public class WorkerBackgroundService : BackgroundService
             // Each credential is tried in turn. The loop stops at the first one that returns true.
             result = await _manager.Add(auth, cancellationToken);
 
-            if (result is OneOf<bool, ErrorResponse> isTrue)
+            if (result is OneOf<bool, ErrorResponse> addResult)
             {
-                if (isTrue.IsT0 && isTrue.AsT0 is true)
+                if (addResult.IsT0 && addResult.AsT0 is true)
                 {
                     break;
                 }
