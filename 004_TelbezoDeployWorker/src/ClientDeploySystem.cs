@@ -227,7 +227,7 @@ public class ClientDeploySystem
                         // above AppContext.BaseDirectory.
                         string GetProductPath(char? detail)
                         {
-                            var name = RegexHelpers.GetName(nameParts.Item1, nameParts.Item2, nameParts.Item3, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.Item6, "");
+                            var name = RegexHelpers.GetName(nameParts.productName, nameParts.target, nameParts.version, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.canary, "");
                             return Path.Combine(new DirectoryInfo(AppContext.BaseDirectory).Parent!.FullName, name);
                         }
 
@@ -274,7 +274,7 @@ public class ClientDeploySystem
                                 var productPathParts = RegexHelpers.ParseArtifactName(downloadResponse.FileName);
                                 var request = new ServerRequest<TransformSettingsRequest>(new TransformSettingsRequest()
                                 {
-                                    ArtifactName = RegexHelpers.GetName(productPathParts.Item1, productPathParts.Item2, "", "", "", "", ""),
+                                    ArtifactName = RegexHelpers.GetName(productPathParts.productName, productPathParts.target, "", "", "", "", ""),
                                     FileName = settingsName,
                                     ClientName = ClientName,
                                     Content = settingsReader.ReadToEnd()
@@ -329,9 +329,8 @@ public class ClientDeploySystem
                 AsSudo = asSudo,
                 CancelAfter = TimeSpan.FromMinutes(10)
             });
-            // Item1 is the success flag. Item3 is logged in place of Item2 whenever it is not
-            // empty.
-            _logger.LogInformation("Execute done {success}: {info}", execRes.Item1, string.IsNullOrEmpty(execRes.Item3) ? execRes.Item2 : execRes.Item3);
+            // The error output is logged in place of the info output whenever it is not empty.
+            _logger.LogInformation("Execute done {success}: {info}", execRes.success, string.IsNullOrEmpty(execRes.error) ? execRes.info : execRes.error);
         }
 
         return false;
@@ -788,8 +787,8 @@ public class ClientDeploySystem
         {
             var processDir = new FileInfo(Environment.ProcessPath!)?.Directory?.Name ?? string.Empty;
             var parts = RegexHelpers.ParseArtifactName(processDir);
-            if (!string.IsNullOrEmpty(parts.Item3))
-                return parts.Item3;
+            if (!string.IsNullOrEmpty(parts.version))
+                return parts.version;
         }
         var version = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version;
         if (version != null)

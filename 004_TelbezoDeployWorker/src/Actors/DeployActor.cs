@@ -129,10 +129,10 @@ public class DeployActor(
         }
 
         var parts = RegexHelpers.ParseArtifactName(msg.ArtifactName);
-        var productName = RegexHelpers.GetName(parts.Item1, parts.Item2, "", "", "", "", "");
+        var productName = RegexHelpers.GetName(parts.productName, parts.target, "", "", "", "", "");
         var productsPath = DeployConstants.GetPathOfProducts(_config.Path, msg.ClientName);
         string GetProductPath(char? detail) => Path.Combine(productsPath,
-            RegexHelpers.GetName(parts.Item1, parts.Item2, parts.Item3, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, parts.Item6, ""));
+            RegexHelpers.GetName(parts.productName, parts.target, parts.version, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, parts.canary, ""));
 
         // A folder of the same version gets a suffix 'a'..'z', as ClientDeploySystem.Download does.
         var productPath = GetProductPath(null);
@@ -190,7 +190,7 @@ public class DeployActor(
         }
 
         // Older versions of the same product are removed once the new one is installed.
-        var product = RegexHelpers.GetName(parts.Item1, parts.Item2, "", "", "", parts.Item6, "");
+        var product = RegexHelpers.GetName(parts.productName, parts.target, "", "", "", parts.canary, "");
         foreach (var dir in new DirectoryInfo(productsPath).GetDirectories())
         {
             if (dir.FullName == productPath)

@@ -21,7 +21,7 @@ namespace Telbezo.Deploy.Worker.Actors
         private readonly Microsoft.Extensions.Hosting.IHostApplicationLifetime _lifetime;
         private readonly Microsoft.Extensions.Logging.ILogger<WorkerActor> _logger;
 
-        private readonly Dictionary<string, (PID, DateTime)> _senderCache = [];
+        private readonly Dictionary<string, (PID Sender, DateTime Expires)> _senderCache = [];
 
         private readonly List<(DateTime when, string msg)> _currentDeployArtifactStarted = [];
 
@@ -372,7 +372,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         _ = _senderCache.Remove(id);
                         // Wrapping in ServerResponse lets the local requester tell a forwarded
                         // server reply apart from the raw message type.
-                        context.Send(receivingClient1.Item1, new ServerResponse<TransformSettingsResponse>(msg));
+                        context.Send(receivingClient1.Sender, new ServerResponse<TransformSettingsResponse>(msg));
                     }
                     else
                     {
@@ -387,7 +387,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id1, out var receivingClient11))
                     {
                         _ = _senderCache.Remove(id1);
-                        context.Send(receivingClient11.Item1, new ServerResponse<GetVariablesResponse>(variablesResponse));
+                        context.Send(receivingClient11.Sender, new ServerResponse<GetVariablesResponse>(variablesResponse));
                     }
                     else
                     {
@@ -402,7 +402,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id2, out var receivingClient12))
                     {
                         _ = _senderCache.Remove(id2);
-                        context.Send(receivingClient12.Item1, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
+                        context.Send(receivingClient12.Sender, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
                     }
                     else
                     {
@@ -464,7 +464,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id5, out var receivingClient2))
                     {
                         _ = _senderCache.Remove(id5);
-                        context.Send(receivingClient2.Item1, new ServerResponse<SignCertificateResponse>(signResponse));
+                        context.Send(receivingClient2.Sender, new ServerResponse<SignCertificateResponse>(signResponse));
                     }
                     else
                     {
@@ -479,7 +479,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id6, out var receivingClient3))
                     {
                         _ = _senderCache.Remove(id6);
-                        context.Send(receivingClient3.Item1, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
+                        context.Send(receivingClient3.Sender, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
                     }
                     else
                     {
@@ -494,7 +494,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     if (_senderCache.TryGetValue(id7, out var receivingClient7))
                     {
                         _ = _senderCache.Remove(id7);
-                        context.Send(receivingClient7.Item1, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
+                        context.Send(receivingClient7.Sender, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
                     }
                     else
                     {
@@ -733,7 +733,7 @@ namespace Telbezo.Deploy.Worker.Actors
         {
             // Expiry is the absolute time stored at insertion, ten minutes after the request was
             // forwarded.
-            foreach (var item in _senderCache.Where(x => x.Value.Item2 < DateTime.Now).ToArray())
+            foreach (var item in _senderCache.Where(x => x.Value.Expires < DateTime.Now).ToArray())
             {
                 _ = _senderCache.Remove(item.Key);
             }
