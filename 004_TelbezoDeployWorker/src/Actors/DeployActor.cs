@@ -10,8 +10,6 @@ using Telbezo.Deploy.Helper;
 using Telbezo.Deploy.Messages;
 using Telbezo.Deploy.Worker.Messages;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TelbezoDeploy.Tests")]
-
 namespace Telbezo.Deploy.Worker.Actors;
 
 /// <summary>
