@@ -199,26 +199,26 @@ public class ClientDeploySystem
         try
         {
             {
-                var p = await _system.Root.RequestSave<Worker.Messages.ServerResponse<PrepareArtifactResponse>>(_workerPID, prepare, Constants.ActorTimeServer_30Sec);
-                if (p.IsError)
+                var prepareResult = await _system.Root.RequestSave<Worker.Messages.ServerResponse<PrepareArtifactResponse>>(_workerPID, prepare, Constants.ActorTimeServer_30Sec);
+                if (prepareResult.IsError)
                 {
-                    _logger.LogError("Prepare failed: {msg}", p.Msg);
+                    _logger.LogError("Prepare failed: {msg}", prepareResult.Msg);
                     // Environment.Exit ends the whole process, so nothing after it in this method
                     // runs.
                     Environment.Exit(-1);
                 }
-                var prepareResponse = p.Response;
+                var prepareResponse = prepareResult.Response;
                 if (!string.IsNullOrEmpty(prepareResponse?.Response?.DownloadUrl))
                 {
-                    var w = await _system.Root.RequestSave<Worker.Messages.DownloadProductResponse>(_downloaderPID,
+                    var downloadResult = await _system.Root.RequestSave<Worker.Messages.DownloadProductResponse>(_downloaderPID,
                                                     new Worker.Messages.DownloadProduct(prepareResponse.Response.DownloadUrl),
                                                     Constants.ActorTimeServer_30Sec);
-                    if (w.IsError)
+                    if (downloadResult.IsError)
                     {
-                        _logger.LogError("Download failed: {msg}", w.Msg);
+                        _logger.LogError("Download failed: {msg}", downloadResult.Msg);
                         Environment.Exit(-1);
                     }
-                    var downloadResponse = w.Response;
+                    var downloadResponse = downloadResult.Response;
                     if (downloadResponse?.StreamResponse.IsT0 ?? false)
                     {
                         var nameParts = RegexHelpers.ParseArtifactName(prepareResponse.Response.ArtifactName);
@@ -227,7 +227,7 @@ public class ClientDeploySystem
                         // above AppContext.BaseDirectory.
                         string GetProductPath(char? detail)
                         {
-                            var name = RegexHelpers.GetName(nameParts.Item1, nameParts.Item2, nameParts.Item3, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.Item6, "");
+                            var name = RegexHelpers.GetName(nameParts.productName, nameParts.target, nameParts.version, string.Empty, detail.HasValue ? $"{detail}" : string.Empty, nameParts.canary, "");
                             return Path.Combine(new DirectoryInfo(AppContext.BaseDirectory).Parent!.FullName, name);
                         }
 
@@ -267,29 +267,29 @@ public class ClientDeploySystem
                             if (entry.FullName.Equals(settingsName, StringComparison.OrdinalIgnoreCase))
                             {
                                 _logger.LogInformation("Found {settingsName}", settingsName);
-                                var str = entry.Open();
-                                using var strReader = new StreamReader(str);
+                                var settingsStream = entry.Open();
+                                using var settingsReader = new StreamReader(settingsStream);
                                 // Only the first two parts of the downloaded file name identify
                                 // the artifact for the transformation.
                                 var productPathParts = RegexHelpers.ParseArtifactName(downloadResponse.FileName);
                                 var request = new ServerRequest<TransformSettingsRequest>(new TransformSettingsRequest()
                                 {
-                                    ArtifactName = RegexHelpers.GetName(productPathParts.Item1, productPathParts.Item2, "", "", "", "", ""),
+                                    ArtifactName = RegexHelpers.GetName(productPathParts.productName, productPathParts.target, "", "", "", "", ""),
                                     FileName = settingsName,
                                     ClientName = ClientName,
-                                    Content = strReader.ReadToEnd()
+                                    Content = settingsReader.ReadToEnd()
                                 });
-                                var rs = await _system.Root.RequestSave<ServerResponse<TransformSettingsResponse>>(_workerPID, request, Constants.ActorTimeServer_30Sec);
-                                if (rs.IsError)
+                                var transformResult = await _system.Root.RequestSave<ServerResponse<TransformSettingsResponse>>(_workerPID, request, Constants.ActorTimeServer_30Sec);
+                                if (transformResult.IsError)
                                 {
-                                    _logger.LogError("Transform failed: {msg}", rs.Msg);
+                                    _logger.LogError("Transform failed: {msg}", transformResult.Msg);
                                     Environment.Exit(-1);
                                 }
 
-                                var content = rs.Response.Response.Content;
+                                var content = transformResult.Response.Response.Content;
                                 _logger.LogInformation("Writing {settingsName}", settingsName);
                                 await File.WriteAllTextAsync(Path.Combine(productPath, settingsName), content);
-                                str.Close();
+                                settingsStream.Close();
                                 continue;
                             }
                             if (NupkgExtractor.IsExcludeEntry(entry))
@@ -329,9 +329,8 @@ public class ClientDeploySystem
                 AsSudo = asSudo,
                 CancelAfter = TimeSpan.FromMinutes(10)
             });
-            // Item1 is the success flag. Item3 is logged in place of Item2 whenever it is not
-            // empty.
-            _logger.LogInformation("Execute done {success}: {info}", execRes.Item1, string.IsNullOrEmpty(execRes.Item3) ? execRes.Item2 : execRes.Item3);
+            // The error output is logged in place of the info output whenever it is not empty.
+            _logger.LogInformation("Execute done {success}: {info}", execRes.success, string.IsNullOrEmpty(execRes.error) ? execRes.info : execRes.error);
         }
 
         return false;
@@ -491,7 +490,7 @@ public class ClientDeploySystem
         // ClientName is read per message, so log lines carry the name current at that time.
         Func<Receiver, Receiver> captureMiddleware = (next) => async (context, envelope) =>
         {
-            using (LogContext.PushProperty("clientname", ClientName))
+            using (LogContext.PushProperty(Constants.LogContextClientName, ClientName))
                 await next(context, envelope);
         };
         // Only the worker has this sender middleware. Its outgoing messages carry the client name
@@ -665,10 +664,10 @@ public class ClientDeploySystem
             {
                 return new ErrorResponse($"{response.StatusCode}: {response.ReasonPhrase}");
             }
-            var r = await response.Content.ReadAsStringAsync(cancellationToken);
+            var body = await response.Content.ReadAsStringAsync(cancellationToken);
             // An empty body counts as failure, so the caller never receives an empty client name
             // or token.
-            return (!string.IsNullOrEmpty(r) ? r : new ErrorResponse("Empty Respose"));
+            return (!string.IsNullOrEmpty(body) ? body : new ErrorResponse("Empty Respose"));
         }
         catch (Exception ex)
         {
@@ -705,16 +704,15 @@ public class ClientDeploySystem
         {
             creds = new X509SigningCredentials(cert);
         }
-        var token = new SecurityTokenDescriptor
+        var tokenDescriptor = new SecurityTokenDescriptor
         {
             Subject = claimsIdentity,
             SigningCredentials = creds,
             Expires = DateTime.UtcNow.AddMinutes(1)
         };
         var handler = new JwtSecurityTokenHandler();
-        SecurityToken securityToken = handler.CreateToken(token);
-        var jwtToken = handler.WriteToken(securityToken);
-        return jwtToken;
+        SecurityToken securityToken = handler.CreateToken(tokenDescriptor);
+        return handler.WriteToken(securityToken);
     }
 
     private async Task<OneOf<string, ErrorResponse>> GetToken(HttpClient httpClient, X509Certificate2 cert, CancellationToken cancellationToken)
@@ -740,8 +738,8 @@ public class ClientDeploySystem
             {
                 return new ErrorResponse($"{response.StatusCode}: {response.ReasonPhrase}");
             }
-            var r = await response.Content.ReadAsStringAsync(cancellationToken);
-            return (!string.IsNullOrEmpty(r) ? r : new ErrorResponse("Empty Respose"));
+            var body = await response.Content.ReadAsStringAsync(cancellationToken);
+            return (!string.IsNullOrEmpty(body) ? body : new ErrorResponse("Empty Respose"));
         }
         catch (Exception ex)
         {
@@ -766,7 +764,7 @@ public class ClientDeploySystem
                                 new Grpc.Core.SslCredentials(),
                                 Grpc.Core.CallCredentials.FromInterceptor(authInterceptor)
                             );
-        var remoteConfig = RemoteConfig
+        return RemoteConfig
                             .BindToLocalhost(port: 0)
                             .WithProtoMessages(DeployReflection.Descriptor)
                             .WithChannelOptions(new Grpc.Net.Client.GrpcChannelOptions
@@ -776,8 +774,6 @@ public class ClientDeploySystem
                             })
                             .WithEndpointWriterMaxRetries(0)
                             .UseHttps();
-
-        return remoteConfig;
     }
     #endregion
 
@@ -791,8 +787,8 @@ public class ClientDeploySystem
         {
             var processDir = new FileInfo(Environment.ProcessPath!)?.Directory?.Name ?? string.Empty;
             var parts = RegexHelpers.ParseArtifactName(processDir);
-            if (!string.IsNullOrEmpty(parts.Item3))
-                return parts.Item3;
+            if (!string.IsNullOrEmpty(parts.version))
+                return parts.version;
         }
         var version = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version;
         if (version != null)

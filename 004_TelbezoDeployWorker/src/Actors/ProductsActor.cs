@@ -44,7 +44,7 @@ public class ProductsActor : IActor
                 context.Respond(_cache ?? new([], string.Empty));
                 break;
 
-            case GetProductInfoByPattern x:
+            case GetProductInfoByPattern request:
                 // While the cache is still empty, a collect is queued to self and an empty
                 // ProductInfo is returned right away. Callers have to retry after the collect
                 // finishes.
@@ -57,7 +57,7 @@ public class ProductsActor : IActor
                 {
                     // Sorting by Name makes the result the same every time when several products
                     // match the pattern, because the first one alphabetically always wins.
-                    var product = _cache.Products.Where(b => x.Pattern.IsMatch(b.Name))
+                    var product = _cache.Products.Where(b => request.Pattern.IsMatch(b.Name))
                                          .OrderBy(x => x.Name)
                                          .FirstOrDefault();
                     context.Respond(product ?? new ProductInfo());
@@ -65,9 +65,8 @@ public class ProductsActor : IActor
 
                 break;
 
-            case GetProductInfoByPath x:
-                var v = await GetProductInfo(x.Path);
-                context.Respond(v);
+            case GetProductInfoByPath request:
+                context.Respond(await GetProductInfo(request.Path));
                 break;
         }
     }
@@ -82,10 +81,10 @@ public class ProductsActor : IActor
 
         using var tracer = new Tracer("CollectProductInfoEntries");
 
-        var r = await CollectProductInfoEntries(CancellationToken.None);
-        if (r.IsT0)
+        var collected = await CollectProductInfoEntries(CancellationToken.None);
+        if (collected.IsT0)
         {
-            var infos = r.AsT0;
+            var infos = collected.AsT0;
             var routesConfig = string.Empty;
 
             #region handle traefik
@@ -94,9 +93,9 @@ public class ProductsActor : IActor
             // file is missing, routesConfig stays empty.
             if (infos.Where(x => DeployConstants.IsTraefik(x.Name)).Any())
             {
-                var _path =
+                var traefikConfigDir =
                     System.IO.Path.Combine(DeployConstants.GetPathOfProducts(_config.BasePath, _config.ClientName), DeployConstants.PathOfTraefikConfig);
-                var traefikPath = System.IO.Path.Combine(_path, "routes.yml");
+                var traefikPath = System.IO.Path.Combine(traefikConfigDir, "routes.yml");
                 if (System.IO.File.Exists(traefikPath))
                 {
                     routesConfig = System.IO.File.ReadAllText(traefikPath);
@@ -107,9 +106,9 @@ public class ProductsActor : IActor
 
             result = new(infos?.ToArray() ?? [], routesConfig);
         }
-        else if (r.IsT1)
+        else if (collected.IsT1)
         {
-            _logger.LogError("failed to collect: {error}", r.AsT1.GetErrorMessage());
+            _logger.LogError("failed to collect: {error}", collected.AsT1.GetErrorMessage());
         }
         tracer.Stop();
         return result;
@@ -123,8 +122,7 @@ public class ProductsActor : IActor
             return new ErrorResponse("deployfile not found");
         }
 
-        var r = await GetServices(deployfile);
-        return r;
+        return await GetServices(deployfile);
     }
 
     #endregion Cache
@@ -153,9 +151,7 @@ public class ProductsActor : IActor
         OneOf.OneOf<ProductInfo[], ErrorResponse> result;
         if (pr.success)
         {
-            var info = pr.info;
-            var error = pr.error;
-            result = AnalyseListResult(info, error);
+            result = AnalyseListResult(pr.info, pr.error);
         }
         else
         {
@@ -180,7 +176,7 @@ public class ProductsActor : IActor
         // A counter index error from the list run triggers one elevated "lodctr" run to rebuild
         // the performance counters. The original error is still returned, so the list is only
         // correct after a later collect.
-        if (result.IsT1 && result.AsT1 == Constants.NeedToLodcrtError)
+        if (result.IsT1 && result.AsT1 == Constants.NeedToLodctrError)
         {
             _logger.LogInformation("NeedToLodcrtError");
 
@@ -188,13 +184,11 @@ public class ProductsActor : IActor
             var pr2 = await es.RunProcess(config2);
             if (pr2.success)
             {
-                var info = pr2.info;
-                _logger.LogInformation("LodCtr: {info}", info);
+                _logger.LogInformation("LodCtr: {info}", pr2.info);
             }
             else if (!pr2.success)
             {
-                var error = pr2.error;
-                _logger.LogWarning("LodCtr error: {error}", error);
+                _logger.LogWarning("LodCtr error: {error}", pr2.error);
             }
         }
 
@@ -211,13 +205,13 @@ public class ProductsActor : IActor
             _logger.LogDebug("Got error: {error}", error);
 
             // This matches the error the deploy tool writes when the performance counter names are
-            // corrupt. Only this error is mapped to NeedToLodcrtError, and any other error text
+            // corrupt. Only this error is mapped to NeedToLodctrError, and any other error text
             // goes on to parse info.
             var regexError = new Regex("Cannot load Counter Name data because an invalid index", RegexOptions.IgnoreCase);
             if (regexError.IsMatch(error))
             {
                 _logger.LogDebug("return NeedToLodcrtError");
-                return Constants.NeedToLodcrtError;
+                return Constants.NeedToLodctrError;
             }
         }
 
@@ -247,13 +241,13 @@ public class ProductsActor : IActor
 
         // Lines before the start marker are skipped. The first line that does not match after it
         // ends the scan, and the list is only valid if that line is the end marker.
-        var _start = false;
-        var _end = false;
+        var startFound = false;
+        var endFound = false;
         foreach (var s in info.Split("\n").Select(x => x.Trim()))
         {
-            if (!_start)
+            if (!startFound)
             {
-                _start = s.Equals(DeployConstants.ListResultStart)
+                startFound = s.Equals(DeployConstants.ListResultStart)
                         || s.Equals(DeployConstants.ListResultStartOld);
                 continue;
             }
@@ -314,14 +308,14 @@ public class ProductsActor : IActor
             }
             else
             {
-                _end = s.Equals(DeployConstants.ListResultEnd);
+                endFound = s.Equals(DeployConstants.ListResultEnd);
                 break;
             }
         }
         // A start marker with no end marker means the output was cut off or broken. If no start
         // marker is found at all, the result is never an error here but falls through to the
         // "empty result" check.
-        if (_start && !_end)
+        if (startFound && !endFound)
         {
             return new ErrorResponse("Failed to analyse '" + info + "'");
         }
@@ -329,7 +323,7 @@ public class ProductsActor : IActor
         {
             return new ErrorResponse("empty result");
         }
-        return OneOf.OneOf<ProductInfo[], ErrorResponse>.FromT0(result.ToArray());
+        return result.ToArray();
     }
 
     #region GetProductInfo
@@ -382,9 +376,7 @@ public class ProductsActor : IActor
         var config = new RunProcessConfig(file, ["--target Status"]) { ReturnMessages = true };
 
         var es = new ExecuteStrategy(_logger);
-        var pr = await es.RunProcess(config);
-
-        var (success, info, error) = pr;
+        var (success, info, error) = await es.RunProcess(config);
         if (success && !string.IsNullOrEmpty(info))
         {
             // Carriage returns are removed so that Windows output lines match the '$' anchor in
@@ -402,7 +394,7 @@ public class ProductsActor : IActor
                 var endpointsItem = m.Groups["endpoints"].Value;
                 if (!string.IsNullOrEmpty(endpointsItem))
                 {
-                    endpoints = endpointsItem.Split((char)',',
+                    endpoints = endpointsItem.Split(',',
                         StringSplitOptions.RemoveEmptyEntries);
                 }
             }

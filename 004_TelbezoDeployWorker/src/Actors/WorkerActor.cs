@@ -21,7 +21,7 @@ namespace Telbezo.Deploy.Worker.Actors
         private readonly Microsoft.Extensions.Hosting.IHostApplicationLifetime _lifetime;
         private readonly Microsoft.Extensions.Logging.ILogger<WorkerActor> _logger;
 
-        private readonly Dictionary<string, (PID, DateTime)> _senderCache = [];
+        private readonly Dictionary<string, (PID Sender, DateTime Expires)> _senderCache = [];
 
         private readonly List<(DateTime when, string msg)> _currentDeployArtifactStarted = [];
 
@@ -53,10 +53,10 @@ namespace Telbezo.Deploy.Worker.Actors
         {
             switch (context.Message)
             {
-                case Stopped st:
+                case Stopped:
                     break;
 
-                case RunDeploy rd:
+                case RunDeploy:
                     _logger.LogInformation("Got RunDeploy");
                     // Entries older than five minutes are dropped before the busy check, so a
                     // deploy whose completion never arrived blocks new RunDeploy messages for at
@@ -94,7 +94,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         // The 20 second pause gives the `dotnet --info` check time to finish. If
                         // that check fails, the process exits with -1 before the server is told
                         // anything.
-                        var sp = Task.Delay(TimeSpan.FromSeconds(20));
+                        var pause = Task.Delay(TimeSpan.FromSeconds(20));
                         _ = DotnetInfo.GetDotnetInfoResponse(_logger).ContinueWith(r =>
                         {
                             if (r.Result.IsT1)
@@ -105,11 +105,10 @@ namespace Telbezo.Deploy.Worker.Actors
                         });
                         // ReenterAfter runs the continuation on the actor's own thread, so the
                         // context can be used there without racing other messages.
-                        context.ReenterAfter(sp, () =>
+                        context.ReenterAfter(pause, () =>
                         {
                             _logger.LogInformation("IsFirstSetupRun '{clientName}': continue", _config.ClientName);
-                            var setProductsInfoCommand = new SetProductsInfoCommand { ClientName = _config.ClientName };
-                            context.Request(_config.Server, setProductsInfoCommand);
+                            context.Request(_config.Server, new SetProductsInfoCommand { ClientName = _config.ClientName });
                         });
                     }
                     else
@@ -161,10 +160,10 @@ namespace Telbezo.Deploy.Worker.Actors
                         // The stored hash is the one written after the last SetEnvsCommand.
                         // Sending it lets the server compare it with its own environment set; when
                         // no file exists, EnvsHash stays empty.
-                        var hasheFileName = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
-                        if (File.Exists(hasheFileName))
+                        var hashFileName = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
+                        if (File.Exists(hashFileName))
                         {
-                            cmd.EnvsHash = ByteString.CopyFrom(File.ReadAllBytes(hasheFileName));
+                            cmd.EnvsHash = ByteString.CopyFrom(File.ReadAllBytes(hashFileName));
                         }
 
                         // Hosts entries are collected through an external process, so the command
@@ -207,7 +206,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     // The deployer gets five minutes to answer. On timeout or failure the task
                     // faults, the started entry is still removed, and no follow-up RunDeploy is
                     // sent. The completion runs on the actor's own thread, between other messages.
-                    context.ReenterAfter(context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), TimeSpan.FromMinutes(5)), x =>
+                    context.ReenterAfter(context.RequestAsync<DeployDone>(_config.DeployerActor, new DeployArtifact(dac.ClientName, dac.ArtifactName, dac.Pipeline, dac.DownloadUrl), Constants.ActorTimeServer_5Mins), x =>
                     {
                         // On a first setup run the process exits once the single deploy has
                         // completed, whether or not it succeeded, and the started entry is left in
@@ -248,7 +247,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     _currentDeployArtifactStarted.Add(startedEntry2);
                     // The original message object is forwarded unchanged to the deployer, which
                     // must handle all three command types.
-                    Task<DeployDone> t = context.RequestAsync<DeployDone>(_config.DeployerActor, context.Message, TimeSpan.FromMinutes(5));
+                    Task<DeployDone> t = context.RequestAsync<DeployDone>(_config.DeployerActor, context.Message, Constants.ActorTimeServer_5Mins);
 
                     context.ReenterAfter(t, x =>
                     {
@@ -366,15 +365,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     // Expired entries are purged before the lookup, so a response arriving more
                     // than ten minutes after its request is not delivered.
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id, out var recievingClient1))
+                    if (_senderCache.TryGetValue(id, out var receivingClient1))
                     {
                         // The entry is removed on first delivery, so a duplicate response from the
                         // server finds no sender and only logs a warning.
                         _ = _senderCache.Remove(id);
                         // Wrapping in ServerResponse lets the local requester tell a forwarded
                         // server reply apart from the raw message type.
-                        var respMsg = new ServerResponse<TransformSettingsResponse>(msg);
-                        context.Send(recievingClient1.Item1, respMsg);
+                        context.Send(receivingClient1.Sender, new ServerResponse<TransformSettingsResponse>(msg));
                     }
                     else
                     {
@@ -382,15 +380,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case GetVariablesResponse msg1:
-                    _logger.LogInformation("got GetVariablesResponse '{artifact}': {variables}", msg1.ArtifactName, string.Join(", ", msg1.Variables.Select(x => x.Key)));
-                    var id1 = GetMsgId(msg1);
+                case GetVariablesResponse variablesResponse:
+                    _logger.LogInformation("got GetVariablesResponse '{artifact}': {variables}", variablesResponse.ArtifactName, string.Join(", ", variablesResponse.Variables.Select(x => x.Key)));
+                    var id1 = GetMsgId(variablesResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id1, out var recievingClient11))
+                    if (_senderCache.TryGetValue(id1, out var receivingClient11))
                     {
                         _ = _senderCache.Remove(id1);
-                        var respMsg11 = new ServerResponse<GetVariablesResponse>(msg1);
-                        context.Send(recievingClient11.Item1, respMsg11);
+                        context.Send(receivingClient11.Sender, new ServerResponse<GetVariablesResponse>(variablesResponse));
                     }
                     else
                     {
@@ -398,15 +395,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case GetVelopackFileResponse msg2:
-                    _logger.LogInformation("got GetVelopackFileResponse: {file} ({size})", msg2.FileName, msg2.Data.Length);
-                    var id2 = GetMsgId(msg2);
+                case GetVelopackFileResponse velopackFileResponse:
+                    _logger.LogInformation("got GetVelopackFileResponse: {file} ({size})", velopackFileResponse.FileName, velopackFileResponse.Data.Length);
+                    var id2 = GetMsgId(velopackFileResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id2, out var recievingClient12))
+                    if (_senderCache.TryGetValue(id2, out var receivingClient12))
                     {
                         _ = _senderCache.Remove(id2);
-                        var respMsg12 = new ServerResponse<GetVelopackFileResponse>(msg2);
-                        context.Send(recievingClient12.Item1, respMsg12);
+                        context.Send(receivingClient12.Sender, new ServerResponse<GetVelopackFileResponse>(velopackFileResponse));
                     }
                     else
                     {
@@ -414,7 +410,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetTraefikConfigCommand msg3:
+                case SetTraefikConfigCommand traefikConfig:
                     _logger.LogInformation("got SetTraefikConfigCommand");
                     // The directory is created on demand, and routes.yml is overwritten completely
                     // with each command.
@@ -429,7 +425,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         var path = Path.Combine(dirPath, "routes.yml");
                         // A write failure is logged and swallowed. The server gets no error reply,
                         // so it only notices through later product info.
-                        File.WriteAllText(path, msg3.Routes);
+                        File.WriteAllText(path, traefikConfig.Routes);
                         _logger.LogInformation("wrote {file}", path);
                     }
                     catch (Exception ex)
@@ -438,11 +434,11 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetEnvsCommand msg4:
+                case SetEnvsCommand envs:
                     _logger.LogInformation("got SetEnvsCommand");
                     try
                     {
-                        foreach (var entry in msg4.Entries)
+                        foreach (var entry in envs.Entries)
                         {
                             // Variables are set at machine level, which needs elevated rights. The
                             // value takes effect for newly started processes, not for this one or
@@ -453,7 +449,7 @@ namespace Telbezo.Deploy.Worker.Actors
                         // throws, the old hash remains, and the next report shows the server a
                         // mismatch.
                         var envsHashFile = DeployConstants.GetEnvsHashFileName(_config.BasePath, _config.ClientName);
-                        File.WriteAllBytes(envsHashFile, msg4.GetHash());
+                        File.WriteAllBytes(envsHashFile, envs.GetHash());
                     }
                     catch (Exception ex)
                     {
@@ -461,15 +457,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SignCertificateResponse msg5:
+                case SignCertificateResponse signResponse:
                     _logger.LogInformation("got SignCertificateResponse");
-                    var cachedAnwers5 = GetMsgId(msg5);
+                    var id5 = GetMsgId(signResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers5, out var recievingClient2))
+                    if (_senderCache.TryGetValue(id5, out var receivingClient2))
                     {
-                        _ = _senderCache.Remove(cachedAnwers5);
-                        var respMsg2 = new ServerResponse<SignCertificateResponse>(msg5);
-                        context.Send(recievingClient2.Item1, respMsg2);
+                        _ = _senderCache.Remove(id5);
+                        context.Send(receivingClient2.Sender, new ServerResponse<SignCertificateResponse>(signResponse));
                     }
                     else
                     {
@@ -477,15 +472,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case SetClientCertificateResponse msg6:
+                case SetClientCertificateResponse clientCertificateResponse:
                     _logger.LogInformation("got SetClientCertificateResponse");
-                    var cachedAnwers6 = GetMsgId(msg6);
+                    var id6 = GetMsgId(clientCertificateResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(cachedAnwers6, out var recievingClient3))
+                    if (_senderCache.TryGetValue(id6, out var receivingClient3))
                     {
-                        _ = _senderCache.Remove(cachedAnwers6);
-                        var respMsg3 = new ServerResponse<SetClientCertificateResponse>(msg6);
-                        context.Send(recievingClient3.Item1, respMsg3);
+                        _ = _senderCache.Remove(id6);
+                        context.Send(receivingClient3.Sender, new ServerResponse<SetClientCertificateResponse>(clientCertificateResponse));
                     }
                     else
                     {
@@ -493,15 +487,14 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case PrepareArtifactResponse msg7:
-                    _logger.LogInformation("got PrepareArtifactResponse {artifact}", msg7.ArtifactName);
-                    var id7 = GetMsgId(msg7);
+                case PrepareArtifactResponse prepareResponse:
+                    _logger.LogInformation("got PrepareArtifactResponse {artifact}", prepareResponse.ArtifactName);
+                    var id7 = GetMsgId(prepareResponse);
                     CleanUpSenderCache();
-                    if (_senderCache.TryGetValue(id7, out var recievingClient7))
+                    if (_senderCache.TryGetValue(id7, out var receivingClient7))
                     {
                         _ = _senderCache.Remove(id7);
-                        var respMsg7 = new ServerResponse<PrepareArtifactResponse>(msg7);
-                        context.Send(recievingClient7.Item1, respMsg7);
+                        context.Send(receivingClient7.Sender, new ServerResponse<PrepareArtifactResponse>(prepareResponse));
                     }
                     else
                     {
@@ -509,7 +502,7 @@ namespace Telbezo.Deploy.Worker.Actors
                     }
                     break;
 
-                case ServerPing msg8:
+                case ServerPing ping:
                     _logger.LogDebug("Got ServerPing");
                     // The pong is sent with Send, not Request, so the server sees no sender for
                     // it.
@@ -517,51 +510,51 @@ namespace Telbezo.Deploy.Worker.Actors
                     {
                         ClientName = _config.ClientName,
                     });
-                    if (msg8.WithRunDeploy)
+                    if (ping.WithRunDeploy)
                     {
-                        _logger.LogInformation("Initiate RunDeploy, after ServerPing and with a delay of {delay}s", msg8.RunDeployDelaySeconds);
+                        _logger.LogInformation("Initiate RunDeploy, after ServerPing and with a delay of {delay}s", ping.RunDeployDelaySeconds);
                         // RunDeploy is scheduled instead of sent directly so the server can spread
                         // load over several workers. A delay of zero sends it on the next
                         // scheduler tick.
-                        context.Scheduler().SendOnce(TimeSpan.FromSeconds(msg8.RunDeployDelaySeconds), context.Self, new RunDeploy());
+                        context.Scheduler().SendOnce(TimeSpan.FromSeconds(ping.RunDeployDelaySeconds), context.Self, new RunDeploy());
                     }
                     break;
 
-                case AddHostsEntryCommand msg9:
+                case AddHostsEntryCommand addHostsEntry:
                     // On a first setup run hosts entries are not written, but they are still
                     // removed by RemoveHostsEntryCommand.
                     if (IsFirstSetupRun())
                     {
-                        _logger.LogInformation("AddHostsEntry: {host} skipped. (IsFirstSetupRun) ", msg9.HostName);
+                        _logger.LogInformation("AddHostsEntry: {host} skipped. (IsFirstSetupRun) ", addHostsEntry.HostName);
                         break;
                     }
                     // Host name and IP are joined into command line arguments, so values
                     // containing whitespace or quotes are rejected. A null value passes this
                     // check.
-                    if (!IsSafeArgument(msg9.HostName) || !IsSafeArgument(msg9.Ip))
+                    if (!IsSafeArgument(addHostsEntry.HostName) || !IsSafeArgument(addHostsEntry.Ip))
                     {
                         _logger.LogWarning("AddHostsEntry: invalid argument skipped");
                         break;
                     }
-                    _logger.LogInformation("AddHostsEntry: {host}", msg9.HostName);
+                    _logger.LogInformation("AddHostsEntry: {host}", addHostsEntry.HostName);
                     var currentWorkingDir3 = new FileInfo(Environment.ProcessPath!).Directory!.FullName;
                     // The result of the hosts update is discarded. Success shows only in the next
                     // hosts collection.
-                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir3, ["--target EnsureHostsEntry", "--ip " + msg9.Ip, "--hostname " + msg9.HostName]);
+                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir3, ["--target EnsureHostsEntry", "--ip " + addHostsEntry.Ip, "--hostname " + addHostsEntry.HostName]);
                     break;
 
-                case RemoveHostsEntryCommand msg10:
-                    if (!IsSafeArgument(msg10.HostName))
+                case RemoveHostsEntryCommand removeHostsEntry:
+                    if (!IsSafeArgument(removeHostsEntry.HostName))
                     {
                         _logger.LogWarning("RemoveHostsEntry: invalid argument skipped");
                         break;
                     }
-                    _logger.LogInformation("RemoveHostsEntry: {host}", msg10.HostName);
+                    _logger.LogInformation("RemoveHostsEntry: {host}", removeHostsEntry.HostName);
                     var currentWorkingDir4 = new FileInfo(Environment.ProcessPath!).Directory!.FullName;
-                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir4, ["--target RemoveHostsEntry", "--hostname " + msg10.HostName]);
+                    _ = _deployExecutionStrategyFactory().Execute(currentWorkingDir4, ["--target RemoveHostsEntry", "--hostname " + removeHostsEntry.HostName]);
                     break;
 
-                case StartWorkerCommand msg11:
+                case StartWorkerCommand:
                     _logger.LogInformation("got StartWorkerCommand");
                     var exec = new ExecuteStrategy(_logger);
                     var selfExe = new FileInfo(Environment.ProcessPath!);
@@ -595,17 +588,17 @@ namespace Telbezo.Deploy.Worker.Actors
                     });
                     break;
 
-                case StopWorkerCommand msg12:
+                case StopWorkerCommand:
                     _logger.LogInformation("got StopWorkerCommand");
                     // Stopping the host application ends this worker process, so messages still
                     // queued are not handled.
                     _lifetime.StopApplication();
                     break;
 
-                case RestartServiceCommand msg13:
+                case RestartServiceCommand restartService:
                     _logger.LogInformation("got RestartServiceCommand");
                     var exec2 = new ExecuteStrategy(_logger);
-                    var selfExe2 = new FileInfo(DeployConstants.GetDeployFileName(msg13.Path));
+                    var selfExe2 = new FileInfo(DeployConstants.GetDeployFileName(restartService.Path));
                     if (!selfExe2.Exists)
                     {
                         _logger.LogError("deployer not found: {path}", selfExe2.FullName);
@@ -647,10 +640,10 @@ namespace Telbezo.Deploy.Worker.Actors
                         }
                     });
                     break;
-                case StopServiceCommand msg14:
+                case StopServiceCommand stopService:
                     _logger.LogInformation("got StopServiceCommand");
                     var exec3 = new ExecuteStrategy(_logger);
-                    var selfExe3 = new FileInfo(DeployConstants.GetDeployFileName(msg14.Path));
+                    var selfExe3 = new FileInfo(DeployConstants.GetDeployFileName(stopService.Path));
                     if (!selfExe3.Exists)
                     {
                         _logger.LogError("deployer not found: {path}", selfExe3.FullName);
@@ -740,7 +733,7 @@ namespace Telbezo.Deploy.Worker.Actors
         {
             // Expiry is the absolute time stored at insertion, ten minutes after the request was
             // forwarded.
-            foreach (var item in _senderCache.Where(x => x.Value.Item2 < DateTime.Now).ToArray())
+            foreach (var item in _senderCache.Where(x => x.Value.Expires < DateTime.Now).ToArray())
             {
                 _ = _senderCache.Remove(item.Key);
             }
@@ -830,8 +823,7 @@ namespace Telbezo.Deploy.Worker.Actors
         /// </summary>
         internal static bool IsFirstSetupRun()
         {
-            var localRepoDeployFile = DeployHelper.GetDeployFile();
-            return string.IsNullOrEmpty(localRepoDeployFile);
+            return string.IsNullOrEmpty(DeployHelper.GetDeployFile());
         }
     }
 }
