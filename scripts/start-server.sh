@@ -72,7 +72,7 @@ root, feed, sample_version = sys.argv[1:4]
 def files(folder):  # name in the package -> path
   return {os.path.relpath(os.path.join(d, n), folder): os.path.join(d, n) for d, _, ns in os.walk(folder) for n in ns}
 sample = files(os.path.join(root, "stubs/sample-product")) | {"Deploy/Deploy": os.path.join(root, "stubs/Deploy/Deploy")}
-worker = files(os.path.join(root, "004_TelbezoDeployWorker/bin/Debug/net10.0")) | files(os.path.join(root, "stubs/worker-product"))
+worker = files(os.path.join(root, "Telbezo.Deploy.Worker/bin/Debug/net10.0")) | files(os.path.join(root, "stubs/worker-product"))
 for pid, version, content in (("sample-x64", sample_version, sample), ("webapp-x64", "1.0.0", sample), ("traefik-x64", "1.0.0", sample),
                               ("Telbezo.Deploy.Worker-x64", "1.0.0", worker)):
   nuspec = f'<?xml version="1.0"?><package><metadata><id>{pid}</id><version>{version}</version><authors>sample</authors><description>Sample product</description></metadata></package>'
@@ -82,5 +82,5 @@ for pid, version, content in (("sample-x64", sample_version, sample), ("webapp-x
       z.write(path, name)
 PY
 
-cd "$ROOT/001_TelbezoDeploy"
+cd "$ROOT/Telbezo.Deploy"
 exec dotnet bin/Debug/net10.0/Telbezo.Deploy.dll

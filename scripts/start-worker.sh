@@ -10,12 +10,12 @@ set -euo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=/tmp/telbezo
 source "$RUN/worker.env"
-dotnet build "$ROOT/004_TelbezoDeployWorker/TelbezoDeploy.Worker.csproj" --nologo -v q
+dotnet build "$ROOT/Telbezo.Deploy.Worker/Telbezo.Deploy.Worker.csproj" --nologo -v q
 APP="$RUN/worker/client1/Telbezo.Deploy.Worker-x64-1.0.0"
 LOG="$RUN/worker/.deploy-standin/logs/Telbezo.Deploy.Worker-x64.log"
 mkdir -p "$RUN/worker/.deploy-standin/logs" "$APP"
 [ -x "$APP/Deploy/Deploy" ] && "$APP/Deploy/Deploy" --target stop > /dev/null 2>&1 || true
-cp -r "$ROOT/004_TelbezoDeployWorker/bin/Debug/net10.0/." "$ROOT/stubs/worker-product/run.sh" "$APP/"
+cp -r "$ROOT/Telbezo.Deploy.Worker/bin/Debug/net10.0/." "$ROOT/stubs/worker-product/run.sh" "$APP/"
 cd "$APP"
 # The worker's settings sit beside it, so a worker it starts itself (StartWorkerCommand) has them too.
 cat > appsettings.Production.json <<JSON
